@@ -23,11 +23,10 @@ namespace Wrench_Utilities
     /// <summary>
     /// Purpose: This class is used to call all Utility methods 
     /// </summary>
-    public class CTools
+    public partial class CTools
     {
         #region Variable Decelaration
         //variable to hold CBaton
-        private CBaton moBaton;
         #endregion
         #region Public Methods
         /// <summary>
@@ -371,7 +370,7 @@ namespace Wrench_Utilities
                 CDBManager oDBManager = new CDBManager(ref moBaton);
 
                 if (oDBManager.GetFieldValue<string>("APPLICATION_CONFIGURATION",
-                    "CUSTOM_DATE_FORMAT_WITH_OUT_TIME", ref sDefaultFormat) == CEnumerator.ReturnCode.Success)
+                    "CUSTOM_DATE_FORMAT_WITH_OUT_TIME", ref sDefaultFormat) == (int)CEnumerator.ReturnCode.Success)
                 {
                     // en-US is fixed, so month names and separators do not depend on the server
                     // culture.
@@ -385,7 +384,7 @@ namespace Wrench_Utilities
                 CDBManager oDBManager = new CDBManager(ref moBaton);
 
                 if (oDBManager.GetFieldValue<string>("APPLICATION_CONFIGURATION",
-                    "CUSTOM_DATE_FORMAT_WITH_TIME", ref sDefaultFormat) == CEnumerator.ReturnCode.Success)
+                    "CUSTOM_DATE_FORMAT_WITH_TIME", ref sDefaultFormat) == (int)CEnumerator.ReturnCode.Success)
                 {
                     sDateFormat = dtCustomDateFormat.ToString(sDefaultFormat, CultureInfo.CreateSpecificCulture("en-US"));
                 }

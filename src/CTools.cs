@@ -150,7 +150,7 @@ namespace Wrench_Utilities
                     {
                         if (moBaton.miLoginId > 0)
                         {
-                            UpdateLastAccessTimeAndProcessStatus(moBaton.miLoginId);
+                            UpdateLastAccessTimeAndProcessStatus(moBaton.miLoginId, false);
                         }
                     }
 
@@ -681,7 +681,7 @@ namespace Wrench_Utilities
             public override Type BindToType(string assemblyName, string typeName)
             {
                 Type oType = Type.GetType(typeName + ", " + assemblyName);
-                if (oType == null || !(typeof(DataSet).IsAssignableFrom(oType) || oType == typeof(SerializationFormat)))
+                if (oType == null || !(typeof(DataSet).IsAssignableFrom(oType) || oType == typeof(SerializationFormat) || oType == typeof(Version)))
                     throw new SerializationException("Unexpected type in data set stream: " + typeName);
                 return oType;
             }

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Wrench_Shared;
+
+namespace Wrench_MessageBank
+{
+    /// <summary>
+    /// Gives the messages of the message bank (Messages.txt, shipped in this assembly).
+    /// </summary>
+    public static class CMsgManager
+    {
+        private static readonly Dictionary<string, string> moBank = LoadBank();
+
+        private static Dictionary<string, string> LoadBank()
+        {
+            Dictionary<string, string> oBank = new Dictionary<string, string>();
+            using (StreamReader oReader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("Messages.txt")))
+            {
+                string sLine;
+                while ((sLine = oReader.ReadLine()) != null)
+                {
+                    string[] sParts = sLine.Split('\t');
+                    if (sParts.Length == 3 && !sLine.StartsWith("#"))
+                        oBank[sParts[0] + "." + sParts[1]] = sParts[2];
+                }
+            }
+            return oBank;
+        }
+
+        /// <summary>
+        /// The message of a module by number, its code being module * 10000 + number. With iFillParams 1 the
+        /// places {0}, {1}, ... take the parameters (a place without one is left empty); with 0 the text stays as stored.
+        /// </summary>
+        public static CMessage GetMessage(CEnumerator.Modules eModule, int iMessageNo, List<string> lstParams = null, int iFillParams = 1)
+        {
+            string sText;
+            if (!moBank.TryGetValue(eModule.ToString() + "." + iMessageNo.ToString(), out sText))
+                sText = "Message not defined!";
+            else if (iFillParams == 1)
+            {
+                for (int i = 0; sText.Contains("{" + i + "}"); i++)
+                    sText = sText.Replace("{" + i + "}", lstParams != null && i < lstParams.Count ? lstParams[i] : string.Empty);
+            }
+            return new CMessage { Code = (int)eModule * 10000 + iMessageNo, Text = sText };
+        }
+
+        /// <summary>
+        /// A critical error message with the given text.
+        /// </summary>
+        public static CMessage MakeMessageCritical(string sMessage)
+        {
+            return new CMessage { Text = sMessage, Type = CEnumerator.ErrorType.Error };
+        }
+    }
+}

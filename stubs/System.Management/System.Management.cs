@@ -1,0 +1,54 @@
+// Stand-in for Windows' WMI (System.Management), which this machine does not have: it holds only what
+// CTools.GetMacIds calls, and answers Win32_NetworkAdapterConfiguration from the machine's real network interfaces.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.NetworkInformation;
+
+namespace System.Management
+{
+    public class ManagementClass
+    {
+        private readonly string msClassName;
+
+        public ManagementClass(string sClassName)
+        {
+            msClassName = sClassName;
+        }
+
+        public ManagementObjectCollection GetInstances()
+        {
+            if (msClassName != "Win32_NetworkAdapterConfiguration")
+                throw new ArgumentException("Unknown management class: " + msClassName);
+            return new ManagementObjectCollection(NetworkInterface.GetAllNetworkInterfaces().Select(oInterface =>
+            {
+                byte[] baAddress = oInterface.GetPhysicalAddress().GetAddressBytes();
+                ManagementObject oObject = new ManagementObject();
+                oObject.moProperties["MacAddress"] = baAddress.Length == 0 ? null : string.Join(":", baAddress.Select(b => b.ToString("X2")));
+                return oObject;
+            }).ToList());
+        }
+    }
+
+    public class ManagementObject
+    {
+        internal readonly Dictionary<string, object> moProperties = new Dictionary<string, object>();
+
+        public object this[string sPropertyName] => moProperties[sPropertyName];
+    }
+
+    public class ManagementObjectCollection : IEnumerable
+    {
+        private readonly List<ManagementObject> mlstObjects;
+
+        internal ManagementObjectCollection(List<ManagementObject> lstObjects)
+        {
+            mlstObjects = lstObjects;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return mlstObjects.GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Data;
+using System.Linq;
+using Wrench_Shared;
+using Xunit;
+
+namespace Wrench_Utilities.Tests
+{
+    public class ProcessDetailsTests
+    {
+        [Fact]
+        public void FillProcessDetails_KeepsTheHigherStatusAndAppendsTheText()
+        {
+            CBaton oBaton = new CBaton();
+            CTools oTools = new CTools(ref oBaton);
+            DataTable oTable = oTools.CreateTableProcessDetails();
+
+            Assert.Equal(CEnumerator.ReturnCode.Success, oTools.FillProcessDetails(oTable, 7, "CreatePart", CEnumerator.Objects.Part, 3, "P-3", CEnumerator.ReturnCode.NoDataFound, "first", 11));
+            Assert.Equal(CEnumerator.ReturnCode.Success, oTools.FillProcessDetails(oTable, 7, "CreatePart", CEnumerator.Objects.Part, 3, "P-3", CEnumerator.ReturnCode.Success, "second", 11));
+
+            DataRow oRow = Assert.Single(oTable.Rows.Cast<DataRow>());
+            Assert.Equal("Create Part", oRow["PROCESS_DESC"]);
+            Assert.Equal((int)CEnumerator.ReturnCode.NoDataFound, oRow["PROCESS_STATUS"]);
+            Assert.Equal("first second", oRow["NUCLEUS_ERRORS_WARNINGS"]);
+            Assert.Equal(CEnumerator.ReturnCode.Failed, oTools.FillProcessDetails(null, 7, "", CEnumerator.Objects.Part, 3, "P-3", CEnumerator.ReturnCode.Success, ""));
+        }
+    }
+}
