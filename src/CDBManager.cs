@@ -118,15 +118,17 @@ namespace Wrench_Utilities
         }
 
         /// <summary>
-        /// Reads one field of the first row that the conditions in Ds match: (int)Success with the value, or -1 when there is no value.
+        /// Reads one field of the first row that the conditions in Ds match: (int)Success with the value (a NULL leaves
+        /// rValue as it is), or -1 when no row matches.
         /// </summary>
         public int GetFieldValue<T>(string sTableName, string sFieldName, ref T rValue, DataSet Ds = null)
         {
             DbCommand oCommand = GetCommand(true);
             object oValue = Run(oCommand, "SELECT " + sFieldName + " FROM " + sTableName + Where(oCommand, Ds), c => c.ExecuteScalar());
-            if (oValue == null || oValue == DBNull.Value)
+            if (oValue == null)
                 return -1;
-            rValue = (T)Convert.ChangeType(oValue, typeof(T));
+            if (oValue != DBNull.Value)
+                rValue = (T)Convert.ChangeType(oValue, typeof(T));
             return (int)CEnumerator.ReturnCode.Success;
         }
 

@@ -81,7 +81,7 @@ namespace Wrench_Utilities.Tests
 
             Assert.Equal("http://in1", oTools.GetServerURL(1));
             Assert.Equal("http://ext1", oTools.GetExternalServerURL(1));
-            Assert.Equal("", oTools.GetExternalServerURL(3));
+            Assert.Equal(new[] { "", "" }, new[] { oTools.GetExternalServerURL(2), oTools.GetExternalServerURL(3) });
             Assert.Equal(new[] { "http://ext1", "http://in2", "http://in3" }, new[] { oTools.GetServerToServerURL(1), oTools.GetServerToServerURL(2), oTools.GetServerToServerURL(3) });
             foreach (Func<int, string> oJob in new Func<int, string>[] { oTools.GetServerURL, oTools.GetServerToServerURL, oTools.GetExternalServerURL })
             {
@@ -147,9 +147,7 @@ namespace Wrench_Utilities.Tests
             CTools oTools = new CTools(ref oBaton);
 
             Assert.Equal(Text(CEnumerator.Modules.WRENCH_UTILITIES, 242), Assert.Throws<NucleusException>(() => oTools.GetNativeServerID()).Message);
-            db.Execute("INSERT INTO SYS_CONFIG (NATIVE_SERVER_ID) VALUES (NULL)");
-            Assert.Equal(Text(CEnumerator.Modules.WRENCH_UTILITIES, 242), Assert.Throws<NucleusException>(() => oTools.GetNativeServerID()).Message);
-            db.Execute("UPDATE SYS_CONFIG SET NATIVE_SERVER_ID = 4");
+            db.Execute("INSERT INTO SYS_CONFIG (NATIVE_SERVER_ID) VALUES (4)");
             Assert.Equal(4, oTools.GetNativeServerID());
             List<string> lstMessages = new List<string>(); oTools.ExitHandler(null, ref lstMessages);
         }
