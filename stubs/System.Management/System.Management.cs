@@ -1,5 +1,6 @@
 // Stand-in for Windows' WMI (System.Management), which this machine does not have: it holds only what
-// CTools.GetMacIds calls, and answers Win32_NetworkAdapterConfiguration from the machine's real network interfaces.
+// CTools.GetMacIds calls, and answers Win32_NetworkAdapterConfiguration from the machine's real network interfaces
+// (an interface whose address is empty or all zeros, such as the loopback, has no MacAddress, as under WMI).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace System.Management
             {
                 byte[] baAddress = oInterface.GetPhysicalAddress().GetAddressBytes();
                 ManagementObject oObject = new ManagementObject();
-                oObject.moProperties["MacAddress"] = baAddress.Length == 0 ? null : string.Join(":", baAddress.Select(b => b.ToString("X2")));
+                oObject.moProperties["MacAddress"] = baAddress.All(b => b == 0) ? null : string.Join(":", baAddress.Select(b => b.ToString("X2")));
                 return oObject;
             }).ToList());
         }
