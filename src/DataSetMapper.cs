@@ -333,7 +333,7 @@ namespace Wrench_Utilities
                     {
                         // The conversion exception is wrapped so the message names the property
                         // and the column.
-                        throw new Exception("Failed to typecast for DataColum " + propInfo.Property.Name + " for Property " + columnName, ex);
+                        throw new Exception("Failed to typecast for DataColum " + columnName + " for Property " + propInfo.Property.Name, ex);
                     }
                     propInfo.Property.SetValue(objectToFill, attributeValue);
                 }
