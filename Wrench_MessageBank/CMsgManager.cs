@@ -53,5 +53,13 @@ namespace Wrench_MessageBank
         {
             return new CMessage { Text = sMessage, Type = CEnumerator.ErrorType.Error };
         }
+
+        /// <summary>
+        /// A critical error message made from a message of the bank, keeping its code.
+        /// </summary>
+        public static CMessage MakeMessageCritical(CMessage oMessage)
+        {
+            return new CMessage { Code = oMessage.Code, Text = oMessage.Text, Type = CEnumerator.ErrorType.Error };
+        }
     }
 }

@@ -406,6 +406,7 @@ namespace Wrench_Utilities
                 if (oMainProcessDetail == null) oMainProcessDetail = new List<ProcessDetail>();
                 if (oMainProcessDetail != null)
                 {
+                    if (sObjectDesc.Length == 0) sObjectDesc = GetObjectDescription(eObjectType);
                     // Entries are matched on process id, object type, object id and object
                     // description; the first match is updated in place.
                     var Query = oMainProcessDetail.Where(x => x.ProcessId == iProcessId && x.ObjectType == (int)eObjectType && x.ObjectId == iObjectId && x.ObjectDesc == sObjectDesc).FirstOrDefault();
@@ -509,6 +510,7 @@ namespace Wrench_Utilities
                     return eReturnCode;
                 }
 
+                if (sObjectDesc.Length == 0) sObjectDesc = GetObjectDescription(eObjectType);
                 // A row is identified by process, object type, object id, object description and
                 // error code, matching the five-column primary key built by
                 // CreateTableProcessDetails. The description is passed through CompileSQL before
