@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Wrench_Shared;
 
@@ -11,23 +9,7 @@ namespace Wrench_MessageBank
     /// </summary>
     public static class CMsgManager
     {
-        private static readonly Dictionary<string, string> moBank = LoadBank();
-
-        private static Dictionary<string, string> LoadBank()
-        {
-            Dictionary<string, string> oBank = new Dictionary<string, string>();
-            using (StreamReader oReader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("Messages.txt")))
-            {
-                string sLine;
-                while ((sLine = oReader.ReadLine()) != null)
-                {
-                    string[] sParts = sLine.Split('\t');
-                    if (sParts.Length == 3 && !sLine.StartsWith("#"))
-                        oBank[sParts[0] + "." + sParts[1]] = sParts[2];
-                }
-            }
-            return oBank;
-        }
+        private static readonly CBank moBank = new CBank(Assembly.GetExecutingAssembly(), "Messages.txt");
 
         /// <summary>
         /// The message of a module by number, its code being module * 10000 + number. With iFillParams 1 the
@@ -35,14 +17,11 @@ namespace Wrench_MessageBank
         /// </summary>
         public static CMessage GetMessage(CEnumerator.Modules eModule, int iMessageNo, List<string> lstParams = null, int iFillParams = 1)
         {
-            string sText;
-            if (!moBank.TryGetValue(eModule.ToString() + "." + iMessageNo.ToString(), out sText))
+            string sText = moBank.Get(eModule, iMessageNo);
+            if (sText == null)
                 sText = "Message not defined!";
             else if (iFillParams == 1)
-            {
-                for (int i = 0; sText.Contains("{" + i + "}"); i++)
-                    sText = sText.Replace("{" + i + "}", lstParams != null && i < lstParams.Count ? lstParams[i] : string.Empty);
-            }
+                sText = CBank.Fill(sText, lstParams);
             return new CMessage { Code = (int)eModule * 10000 + iMessageNo, Text = sText };
         }
 

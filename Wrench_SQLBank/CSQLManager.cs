@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -15,36 +14,16 @@ namespace Wrench_SQLBank
     /// </summary>
     public static class CSQLManager
     {
-        private static readonly Dictionary<string, string> moBank = LoadBank();
+        private static readonly CBank moBank = new CBank(Assembly.GetExecutingAssembly(), "SQL.txt");
         private static readonly string[] msDateFormats = { "yyyy/MM/dd HH:mm:ss.fff", "yyyy/MM/dd HH:mm:ss", "yyyy/MM/dd HH:mm", "yyyy/MM/dd" };
-
-        private static Dictionary<string, string> LoadBank()
-        {
-            Dictionary<string, string> oBank = new Dictionary<string, string>();
-            using (StreamReader oReader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("SQL.txt")))
-            {
-                string sLine;
-                while ((sLine = oReader.ReadLine()) != null)
-                {
-                    string[] sParts = sLine.Split('\t');
-                    if (sParts.Length == 3 && !sLine.StartsWith("#"))
-                        oBank[sParts[0] + "." + sParts[1]] = sParts[2];
-                }
-            }
-            return oBank;
-        }
 
         /// <summary>
         /// The statement of a module by number, with the values in its places {0}, {1}, ...; "" for a number the bank does not hold.
         /// </summary>
         public static string GetSQL(CEnumerator.Modules eModule, int iSQLNo, List<string> lstParams = null)
         {
-            string sSQL;
-            if (!moBank.TryGetValue(eModule.ToString() + "." + iSQLNo.ToString(), out sSQL))
-                return string.Empty;
-            for (int i = 0; sSQL.Contains("{" + i + "}"); i++)
-                sSQL = sSQL.Replace("{" + i + "}", lstParams != null && i < lstParams.Count ? lstParams[i] : string.Empty);
-            return sSQL;
+            string sSQL = moBank.Get(eModule, iSQLNo);
+            return sSQL == null ? string.Empty : CBank.Fill(sSQL, lstParams);
         }
 
         /// <summary>
