@@ -191,6 +191,7 @@ namespace Wrench_Utilities
                 #endregion
                 oDBManager = null;
                 oStackTrace = null;
+                moBaton.OpenDatabaseAnalyser.Clear();
                 moBaton.QueryAnalyser.Clear();
                 moBaton.TransAnalyser.Clear();
                 oFileManager = null;

@@ -74,6 +74,7 @@ namespace Wrench_Utilities.Tests
                 oTools.ExitHandler(null, ref lstMessages);
 
                 Assert.Null(oBaton.moCMD);
+                Assert.Empty(oBaton.OpenDatabaseAnalyser);
                 Assert.Empty(oBaton.QueryAnalyser);
                 Assert.Empty(oBaton.TransAnalyser);
                 string[] sExpected = { "Time taken to open database connection: ", "SELECT 11 AS N\r\n Execution Time: ", "SELECT 11 AS N\r\n Execution Time: " };
