@@ -3,16 +3,8 @@ using Xunit;
 
 namespace Wrench_Utilities.Tests
 {
-    public class AuditSentenceTests
+    public class AuditSentenceTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public AuditSentenceTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void AuditChange_AddsTheSentenceOfAMappedField()
         {

@@ -11,16 +11,8 @@ using Xunit;
 
 namespace Wrench_Utilities.Tests
 {
-    public class ConversionTests
+    public class ConversionTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public ConversionTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void ZipDataSet_UnzipsToTheSameTablesColumnsAndRows()
         {

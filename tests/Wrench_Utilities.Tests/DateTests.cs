@@ -6,16 +6,8 @@ using Xunit;
 
 namespace Wrench_Utilities.Tests
 {
-    public class DateTests
+    public class DateTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public DateTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void GetDate_GivesServerTimeAndClientTimeAtEachAccuracy()
         {

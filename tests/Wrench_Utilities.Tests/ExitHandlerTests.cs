@@ -10,16 +10,9 @@ using static Wrench_Shared.CEnumerator;
 
 namespace Wrench_Utilities.Tests
 {
-    public class ExitHandlerTests
+    public class ExitHandlerTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
         private List<string> mlstMessages = new List<string>();
-
-        public ExitHandlerTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
 
         [Fact]
         public void ExitHandler_PilesUpTheMessagesAndEndsTheLogin()

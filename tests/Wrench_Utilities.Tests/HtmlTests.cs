@@ -6,16 +6,8 @@ using Xunit;
 
 namespace Wrench_Utilities.Tests
 {
-    public class HtmlTests
+    public class HtmlTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public HtmlTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         private static DataTable Details()
         {
             DataTable oTable = new DataTable();

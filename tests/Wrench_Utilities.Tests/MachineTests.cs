@@ -7,16 +7,8 @@ using Xunit;
 
 namespace Wrench_Utilities.Tests
 {
-    public class MachineTests
+    public class MachineTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public MachineTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void GetMacIds_ListsTheMacAddressOfEachInterfaceThatHasOne()
         {

@@ -7,16 +7,8 @@ using static Wrench_Shared.CEnumerator;
 
 namespace Wrench_Utilities.Tests
 {
-    public class MessagesTests
+    public class MessagesTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public MessagesTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void ManageMessage_JoinsTheMessagesAndCodesOfOneProcess()
         {

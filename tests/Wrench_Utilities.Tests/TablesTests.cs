@@ -10,16 +10,8 @@ using DataTypes = Wrench_Shared.CEnumerator.DBManager.DataTypes;
 
 namespace Wrench_Utilities.Tests
 {
-    public class TablesTests
+    public class TablesTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public TablesTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void AddInputDataColumn_BuildsEachKindOfColumn()
         {

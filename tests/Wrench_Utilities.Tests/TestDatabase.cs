@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Data.Sqlite;
+using Wrench_Shared;
 using Wrench_Utilities;
 using Xunit;
 
@@ -42,6 +43,20 @@ namespace Wrench_Utilities.Tests
         {
             SqliteConnection.ClearAllPools();
             File.Delete(msPath);
+        }
+    }
+
+    /// <summary>
+    /// A test of a job that a caller runs through new CTools(ref baton).
+    /// </summary>
+    public abstract class CToolsTest
+    {
+        protected CBaton moBaton = new CBaton();
+        protected readonly CTools moTools;
+
+        protected CToolsTest()
+        {
+            moTools = new CTools(ref moBaton);
         }
     }
 }

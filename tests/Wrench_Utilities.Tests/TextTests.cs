@@ -5,16 +5,8 @@ using Xunit;
 
 namespace Wrench_Utilities.Tests
 {
-    public class TextTests
+    public class TextTests : CToolsTest
     {
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
-
-        public TextTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
-
         [Fact]
         public void GetModuleDescription_NamesListedModulesOnly()
         {

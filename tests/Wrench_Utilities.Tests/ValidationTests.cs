@@ -9,7 +9,7 @@ using static Wrench_Shared.CEnumerator;
 
 namespace Wrench_Utilities.Tests
 {
-    public class ValidationTests
+    public class ValidationTests : CToolsTest
     {
         public class Contract
         {
@@ -20,14 +20,7 @@ namespace Wrench_Utilities.Tests
             public int Count { get; set; }
         }
 
-        private CBaton moBaton = new CBaton();
-        private readonly CTools moTools;
         private List<CMessage> mlstErrors = null;
-
-        public ValidationTests()
-        {
-            moTools = new CTools(ref moBaton);
-        }
 
         /// <summary>
         /// INPUT_MAIN of processes 1 and 2 (process 2 without AGE) and a table of the given columns and rows.
