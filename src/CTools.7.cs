@@ -547,7 +547,9 @@ namespace Wrench_Utilities
                         return eRetCode;
                     }
                 }
-                vdrRowSet = oDtInput.Select(sParentName + "='" + sParentID.Replace("'", "''") + "'");
+                // The first row of sParentID not yet numbered gets the number, so a second child of
+                // the same parent does not number the first child's row again.
+                vdrRowSet = oDtInput.Select(sParentName + "='" + sParentID.Replace("'", "''") + "' AND LINK_SL_NO IS NULL");
 
                 if (vdrRowSet != null && vdrRowSet.Length > 0)
                 {

@@ -6,6 +6,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
+using System.Threading.Tasks;
 using Wrench_Shared;
 using Xunit;
 
@@ -98,6 +99,20 @@ namespace Wrench_Utilities.Tests
 
             Assert.False(bCyclic);
             Assert.Equal(new object[] { 3, 2, 1, 4 }, oTable.Rows.Cast<DataRow>().Select(r => r["LINK_SL_NO"]));
+        }
+
+        [Fact]
+        public void CheckCyclicRefExists_NumbersEveryChildOfOneParent()
+        {
+            DataTable oTable = Links("12", "13", "24");
+            bool bCyclic = false;
+            CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.Failure;
+
+            Assert.True(Task.Run(() => eRetCode = moTools.CheckCyclicRefExists(ref oTable, ref bCyclic, "PARENT_ID", "CHILD_ID")).Wait(5000));
+
+            Assert.Equal(CEnumerator.ReturnCode.NoDataFound, eRetCode);
+            Assert.False(bCyclic);
+            Assert.Equal(new object[] { 2, 3, 1 }, oTable.Rows.Cast<DataRow>().Select(r => r["LINK_SL_NO"]));
         }
 
         [Fact]
