@@ -74,8 +74,8 @@ namespace Wrench_Utilities
                     }
 
                     
-                    // Field names are not trimmed here. Later lookups trim them, but the type
-                    // check below uses them as written.
+                    // Field names are not trimmed here. Later lookups, the type check among them,
+                    // trim them.
                     sFieldsToValidate = sFieldNames.Split(",".ToCharArray());
                     if (sCheckFieldDataTypes != null && sCheckFieldDataTypes.Length > 0)
                     {
@@ -260,7 +260,7 @@ namespace Wrench_Utilities
                                             sMsgArguments.Add((string)CMsgManager.GetMessage(CEnumerator.Modules.TOOLS, 255));
                                             sMsgArguments.Add((string)CMsgManager.GetMessage(CEnumerator.Modules.TOOLS, 262));
                                         }
-                                        else if (sTableNameToValidate.Contains("RULE"))
+                                        else if (sTableNameToValidate.Contains("RULE") && !sTableNameToValidate.Contains("INPUT_RULE_CRITERIA_DTL"))
                                         {
                                             sMsgArguments.Add((string)CMsgManager.GetMessage(CEnumerator.Modules.TOOLS, 264));
                                             sMsgArguments.Add((string)CMsgManager.GetMessage(CEnumerator.Modules.TOOLS, 262));
@@ -291,6 +291,7 @@ namespace Wrench_Utilities
                                         }
                                         else if (sTableNameToValidate.Contains("INPUT_LINK_DOC_DETAILS"))
                                         {
+                                            sMsgArguments.Add(sTableNameToValidate);
                                             sMsgArguments.Add((string)CMsgManager.GetMessage(CEnumerator.Modules.TOOLS, 262));
                                         }
                                         else if (sTableNameToValidate.Contains("INPUT_DOC_CUST_CRITERIA_DETAILS"))
@@ -392,19 +393,19 @@ namespace Wrench_Utilities
                         dtInputTable.Columns.Add("$CHECK_DATA_TYPE$", typeof(string));
                         for (int iFieldCount = 0; iFieldCount < sFieldsToValidate.Length; iFieldCount++)
                         {
-                            // Only the exact text "String" skips the check. Any other entry is
+                            // Only "String", spaces aside, skips the check. Any other entry is
                             // inserted into 'System.{1}' as a type name.
-                            if (sFieldDataTypeToValidate[iFieldCount] != "String")
+                            if (sFieldDataTypeToValidate[iFieldCount].Trim() != "String")
                             {
                                 try
                                 {
                                     // For string columns, blank values map to NULL so empty
                                     // optional fields do not fail the conversion. Non-string
                                     // columns are converted directly.
-                                    if (dtInputTable.Columns[sFieldsToValidate[iFieldCount]].DataType == typeof(string))
-                                        dtInputTable.Columns["$CHECK_DATA_TYPE$"].Expression = string.Format("IIF({0}<>'', Convert({0}, 'System.{1}'),NULL)", sFieldsToValidate[iFieldCount], sFieldDataTypeToValidate[iFieldCount]);
+                                    if (dtInputTable.Columns[sFieldsToValidate[iFieldCount].Trim()].DataType == typeof(string))
+                                        dtInputTable.Columns["$CHECK_DATA_TYPE$"].Expression = string.Format("IIF({0}<>'', Convert({0}, 'System.{1}'),NULL)", sFieldsToValidate[iFieldCount].Trim(), sFieldDataTypeToValidate[iFieldCount].Trim());
                                     else
-                                        dtInputTable.Columns["$CHECK_DATA_TYPE$"].Expression = string.Format("Convert({0}, 'System.{1}')", sFieldsToValidate[iFieldCount], sFieldDataTypeToValidate[iFieldCount]);
+                                        dtInputTable.Columns["$CHECK_DATA_TYPE$"].Expression = string.Format("Convert({0}, 'System.{1}')", sFieldsToValidate[iFieldCount].Trim(), sFieldDataTypeToValidate[iFieldCount].Trim());
                                 }
                                 catch
                                 {
@@ -442,6 +443,8 @@ namespace Wrench_Utilities
                                         dtInputTable.PrimaryKey = new DataColumn[] { dtInputTable.Columns["PROCESS_ID"], dtInputTable.Columns["LOGIN_NAME"], dtInputTable.Columns["RESOURCE_TYPE"] };
                                     else if (!dtInputTable.Columns.Contains("STAGE_ID") && !dtInputTable.Columns.Contains("RESOURCE_TYPE"))
                                         dtInputTable.PrimaryKey = new DataColumn[] { dtInputTable.Columns["PROCESS_ID"], dtInputTable.Columns["LOGIN_NAME"] };
+                                    else if (dtInputTable.Columns.Contains("STAGE_ID") && !dtInputTable.Columns.Contains("RESOURCE_TYPE"))
+                                        dtInputTable.PrimaryKey = new DataColumn[] { dtInputTable.Columns["PROCESS_ID"], dtInputTable.Columns["STAGE_ID"], dtInputTable.Columns["LOGIN_NAME"] };
                                 }
                                 else if (sTableNameToValidate == "INPUT_STAGES")
                                 {

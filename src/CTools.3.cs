@@ -162,8 +162,7 @@ namespace Wrench_Utilities
                         }
                     }
 
-                    // If an item cannot be cast to T, the exception is swallowed and null is
-                    // returned, even when part of the work is already done.
+                    // If an item cannot be cast to T, the exception reaches the caller.
                     oResult = new T[iCount];
 
                     iCount = 0;
@@ -181,7 +180,7 @@ namespace Wrench_Utilities
             }
             catch (Exception e)
             {
-
+                throw;
             }
             return oResult;
         }
@@ -228,8 +227,7 @@ namespace Wrench_Utilities
                     oDsSelect = (DataSet)Convert.ChangeType(oBulkProcessData, typeof(DataSet));
 
                     // Failures from the single-process filter, including the WorkFlow exception
-                    // for empty input, are swallowed here. The caller then receives the empty
-                    // DataSet created above.
+                    // for empty input, reach the caller.
                     oDsInput = GetSingleProcessInputDataSet(iProcessId, oDsSelect, bSetBatonProcessId);
 
                     oReturnObj = (T)Convert.ChangeType(oDsInput, typeof(T));
@@ -238,7 +236,7 @@ namespace Wrench_Utilities
             }
             catch (Exception)
             {
-
+                throw;
             }
 
             return oReturnObj;
@@ -423,9 +421,8 @@ namespace Wrench_Utilities
                             oError.ErrorMsg = sErrorMsg;
                         }
 
-                        // Here the error entry is added even when eErrorType is -1. In that case
-                        // it is the empty ErrorDetail created at declaration.
-                        Query.ErrorDetails.Add(oError);
+                        // An error entry is added only when eErrorType is not -1.
+                        if ((int)eErrorType != -1) Query.ErrorDetails.Add(oError);
                         if (oSubObject != null && oSubObject.Count > 0)
                         {
                             Query.SubObjects.AddRange(oSubObject);

@@ -273,15 +273,14 @@ namespace Wrench_Utilities
                         {
                             sSecondaryString = string.Empty;
                             // When there are more than two parts, everything after the first part
-                            // is joined again with a colon, so a value such as "10:30" stays
-                            // intact. The join always uses the colon constant, even when a
-                            // different separator was passed in.
+                            // is joined again with the separator, so a value such as "10:30" stays
+                            // intact.
                             for (int iInnerLoop = 0; iInnerLoop < (sTemp.Length - 1); iInnerLoop++)
                             {
                                 if (sSecondaryString.Length == 0)
                                     sSecondaryString = sTemp[(iInnerLoop + 1)];
                                 else
-                                    sSecondaryString = sSecondaryString + CConstants.COLON + sTemp[(iInnerLoop + 1)];
+                                    sSecondaryString = sSecondaryString + sSeperator + sTemp[(iInnerLoop + 1)];
                             }
                             sFormat = "{0,-" + iMaxWidth + "} {1,-5} {2,-15}";
                             sFormatedString = (sFormatedString.Length == 0)
@@ -632,9 +631,8 @@ namespace Wrench_Utilities
                 oDS = oCDBManager.GetData(lstSql, false);
                 
 
-                // Only the source result table is checked for rows; both walks below rely on
-                // Tables[1] also being present.
-                if ((oDS == null) || (oDS.Tables.Count < 1) || (oDS.Tables[0].Rows.Count < 1))
+                // Both the source and the target result tables must have rows.
+                if ((oDS == null) || (oDS.Tables.Count < 2) || (oDS.Tables[0].Rows.Count < 1) || (oDS.Tables[1].Rows.Count < 1))
                 {
                     throw new NucleusException(CMsgManager.GetMessage(
                                                CEnumerator.Modules.Module_Utilities,

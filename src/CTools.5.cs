@@ -553,22 +553,22 @@ namespace Wrench_Utilities
                                 sFieldCaption = "Related file";
                                 break;
                             case "GPS_LATITUDE":
-                                sFieldCaption = "Linked object weightage";
+                                sFieldCaption = "GPS latitude";
                                 break;
                             case "GPS_LONGITUDE":
-                                sFieldCaption = "Linked object weightage";
+                                sFieldCaption = "GPS longitude";
                                 break;
                             case "GPS_ALTITUDE":
-                                sFieldCaption = "Linked object weightage";
+                                sFieldCaption = "GPS altitude";
                                 break;
                             case "GPS_LOCATION":
-                                sFieldCaption = "Linked object weightage";
+                                sFieldCaption = "GPS location";
                                 break;
                             case "REMARKS":
-                                sFieldCaption = "Linked object weightage";
+                                sFieldCaption = "Remarks";
                                 break;
                             case "PURPOSE_ID":
-                                sFieldCaption = "Linked object weightage";
+                                sFieldCaption = "Purpose";
                                 break;
                         }
                         break;
@@ -925,7 +925,7 @@ namespace Wrench_Utilities
                                     break;
                                 case "COMPLETE_TASK_ON_LINKED_DOC_WF_COMPLETE":
                                     bDisableEnable = true;
-                                    sFieldCaption = "Update actual finish date when task achieves 100%";
+                                    sFieldCaption = "Complete task on completion of workflow of linked document";
                                     if (sNewValue == "")
                                         sNewValue = "0";
                                     switch (sNewValue)
@@ -970,7 +970,7 @@ namespace Wrench_Utilities
 
                                 case "COMPLETE_TASK_ON_PERCENTAGE_COMPLETION":
                                     bDisableEnable = true;
-                                    sFieldCaption = "Complete task on completion of workflow of linked document";
+                                    sFieldCaption = "Update actual finish date when task achieves 100%";
                                     if (sNewValue == "")
                                         sNewValue = "0";
                                     switch (sNewValue)
@@ -1301,14 +1301,14 @@ namespace Wrench_Utilities
                                 sFieldCaption = "Rule set type";
                                 // The value is converted to an integer before the switch, so
                                 // numeric text such as " 1" is accepted, but text that is not a
-                                // number throws and goes to the catch block. Values other than 0
-                                // or 1 are kept as stored.
-                                switch (System.Convert.ToInt32(sOldValue))
+                                // number throws and goes to the catch block. Empty text and
+                                // values other than 0 or 1 are kept as stored.
+                                switch (sOldValue == "" ? -1 : System.Convert.ToInt32(sOldValue))
                                 {
                                     case 0: sOldValue = "Sequential"; break;
                                     case 1: sOldValue = "Parallel"; break;
                                 }
-                                switch (System.Convert.ToInt32(sNewValue))
+                                switch (sNewValue == "" ? -1 : System.Convert.ToInt32(sNewValue))
                                 {
                                     case 0: sNewValue = "Sequential"; break;
                                     case 1: sNewValue = "Parallel"; break;
@@ -1316,14 +1316,14 @@ namespace Wrench_Utilities
                                 break;
                             case "PROGRESS_VALUE_TYPE":
                                 sFieldCaption = "Progress calculated on";
-                                switch (System.Convert.ToInt32(sOldValue))
+                                switch (sOldValue == "" ? -1 : System.Convert.ToInt32(sOldValue))
                                 {
                                     case 0: sOldValue = "Date"; break;
                                     case 1: sOldValue = "Percentage"; break;
                                     case 2: sOldValue = "Quantity"; break;
                                     case 3: sOldValue = "Hybrid"; break;
                                 }
-                                switch (System.Convert.ToInt32(sNewValue))
+                                switch (sNewValue == "" ? -1 : System.Convert.ToInt32(sNewValue))
                                 {
                                     case 0: sNewValue = "Date"; break;
                                     case 1: sNewValue = "Percentage"; break;
@@ -2193,7 +2193,7 @@ namespace Wrench_Utilities
                     // "." every branch ends with) is dropped, then " " + description + "." is
                     // appended. For example, "Remarks 'x' added." becomes "Remarks 'x' added for
                     // task T1.".
-                    if (sDescription.Length > 0)
+                    if (sDescription.Length > 0 && sMsg.Length > 0)
                     {
                         sMsg = sMsg.Remove(sMsg.Length - 1, 1);
                         sMsg = sMsg + " " + sDescription + ".";

@@ -627,7 +627,7 @@ namespace Wrench_Utilities
 
                 oMac = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 //Win32_NetworkAdapterConfiguration namespace represnts network adapters configured on the machine (like ethernet adapter, IP-enabled network adaptes, dial-up adapters)
-                ManagementObjectCollection moc = oMac.GetInstances();
+                using ManagementObjectCollection moc = oMac.GetInstances();
                 foreach (ManagementObject mo in moc)
                 {
                     try
@@ -640,6 +640,7 @@ namespace Wrench_Utilities
                     }
                     if (sMacIds.Length > 0)
                         lstMacIds.Add(sMacIds);
+                    mo.Dispose();
                 }
                 
             }
@@ -655,6 +656,7 @@ namespace Wrench_Utilities
                 oDiagnostics = null;
                 oMessageParams = null;
                 sMacIds = string.Empty;
+                oMac?.Dispose();
                 oMac = null;
             }
             return lstMacIds;
@@ -676,7 +678,8 @@ namespace Wrench_Utilities
                 sHost = Environment.MachineName;
                 IPHostEntry host = Dns.GetHostEntry(sHost);
                 IPAddress[] localIP = host.AddressList;
-                sIP = localIP[0].ToString();
+                // An IPv4 address is preferred; a machine with none gives its first address.
+                sIP = (localIP.FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork) ?? localIP[0]).ToString();
             }
             catch (Exception ex)
             {
@@ -703,9 +706,8 @@ namespace Wrench_Utilities
         public CEnumerator.ReturnCode GetMessages(int iModuleId, ref DataSet oDsMessages)
         {
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
-            // The start value is already Success, and the catch does not change it, so this method
-            // returns Success even after an exception. Only the baton message shows that it
-            // failed.
+            // The start value is Success; the catch sets Failure and adds the exception to the
+            // baton messages.
             CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Success;
             List<int> oIntModuleIds = null;
             // Message ids from 1 to 500 are probed in each module, so messages with higher ids are
@@ -780,6 +782,7 @@ namespace Wrench_Utilities
             }
             catch (Exception ex)
             {
+                eReturnCode = CEnumerator.ReturnCode.Failure;
                 moBaton.Messages.Add(ex.Message);
             }
             finally

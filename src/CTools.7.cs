@@ -200,9 +200,8 @@ namespace Wrench_Utilities
         public Dictionary<string, List<List<BaseDataType>>> DataSetToList(DataSet oDsData)
         {
 
-            // This replaces the baton held by the instance, so later calls on this object use the
-            // new, empty baton.
-            moBaton = new CBaton();
+            // A baton is made only when the instance holds none, so the caller's baton is kept.
+            if (moBaton == null) moBaton = new CBaton();
             BaseDataType item = new BaseDataType();
             List<BaseDataType> ListRow = new List<BaseDataType>();
             List<List<BaseDataType>> ListTable = new List<List<BaseDataType>>();
@@ -246,16 +245,15 @@ namespace Wrench_Utilities
                         }
                         ListTable.Add(ListRow);
                     }
-                    // Tables are keyed by name. A second table with the same name makes Add throw.
-                    // The catch below then ends the loop silently and returns the tables gathered
-                    // so far.
+                    // Tables are keyed by name. A second table with the same name makes Add throw,
+                    // and the exception reaches the caller.
                     DictionaryList.Add(Convert.ToString(oDsData.Tables[iTables].TableName), ListTable);
                 }
 
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {
@@ -868,8 +866,8 @@ namespace Wrench_Utilities
                     {
                         throw new NucleusException(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities, (int)CEnumerator.Messages.Nucleus_Utilities_FormatDate_Settings));
                     }
-                    // Only WithOutTime and WithTime format the value. Normal, with a date given,
-                    // returns an empty string.
+                    // WithOutTime and WithTime format the value with the stored formats. Normal
+                    // gives it in the same layout as the current time above.
                     if (customDateFormat == CEnumerator.Utilities.CustomDateFormat.WithOutTime)
                     {
                         sDateFormat = odsSettings.Tables[0].Rows[0]["CUSTOM_DATE_FORMAT_WITH_OUT_TIME"].ToString();
@@ -881,6 +879,10 @@ namespace Wrench_Utilities
                     {
                         sStrDate = odsSettings.Tables[0].Rows[0]["CUSTOM_DATE_FORMAT_WITH_TIME"].ToString();
                         sFinalDate = Convert.ToDateTime(sDateValue).ToString(sStrDate, CultureInfo.CreateSpecificCulture("en-US"));
+                    }
+                    else if (customDateFormat == CEnumerator.Utilities.CustomDateFormat.Normal)
+                    {
+                        sFinalDate = Convert.ToDateTime(sDateValue).ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.CreateSpecificCulture("en-US"));
                     }
                 }
             }

@@ -472,7 +472,7 @@ namespace Wrench_Utilities
                                             {
                                                 if (System.Convert.ToInt32(strNewValue) == int.MinValue)
                                                     strNewValue = null;
-                                                if (strNewValue != null && !(System.Convert.ToInt32(strNewValue) == System.Convert.ToInt32(strOldValue)))
+                                                if (strNewValue == null || !(System.Convert.ToInt32(strNewValue) == System.Convert.ToInt32(strOldValue)))
                                                     bChangeExists = true;
                                                 break;
                                             }
@@ -480,7 +480,7 @@ namespace Wrench_Utilities
                                             {
                                                 if (System.Convert.ToDecimal(strNewValue) == System.Decimal.MinValue)
                                                     strNewValue = null;
-                                                if (strNewValue != null && System.Convert.ToDecimal(strNewValue) != System.Convert.ToDecimal(strOldValue))
+                                                if (strNewValue == null || System.Convert.ToDecimal(strNewValue) != System.Convert.ToDecimal(strOldValue))
                                                     bChangeExists = true;
                                                 break;
                                             }
@@ -488,7 +488,7 @@ namespace Wrench_Utilities
                                             {
                                                 if (System.Convert.ToDouble(strNewValue) == double.MinValue)
                                                     strNewValue = null;
-                                                if (strNewValue != null && !(System.Convert.ToDouble(strNewValue) == System.Convert.ToDouble(strOldValue)))
+                                                if (strNewValue == null || !(System.Convert.ToDouble(strNewValue) == System.Convert.ToDouble(strOldValue)))
                                                     bChangeExists = true;
                                                 break;
                                             }

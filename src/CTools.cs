@@ -682,7 +682,7 @@ namespace Wrench_Utilities
             public override Type BindToType(string assemblyName, string typeName)
             {
                 Type oType = Type.GetType(typeName + ", " + assemblyName);
-                if (oType == null || !(typeof(DataSet).IsAssignableFrom(oType) || oType == typeof(SerializationFormat) || oType == typeof(Version)))
+                if (oType == null || !(typeof(DataSet).IsAssignableFrom(oType) || oType == typeof(SerializationFormat) || oType == typeof(Version) || oType == typeof(SchemaSerializationMode)))
                     throw new SerializationException("Unexpected type in data set stream: " + typeName);
                 return oType;
             }

@@ -1,6 +1,7 @@
 // Stand-in for Windows' WMI (System.Management), which this machine does not have: it holds only what
 // CTools.GetMacIds calls, and answers Win32_NetworkAdapterConfiguration from the machine's real network interfaces
 // (an interface whose address is empty or all zeros, such as the loopback, has no MacAddress, as under WMI).
+// It holds no native handles, so Dispose frees nothing.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +9,7 @@ using System.Net.NetworkInformation;
 
 namespace System.Management
 {
-    public class ManagementClass
+    public class ManagementClass : IDisposable
     {
         private readonly string msClassName;
 
@@ -29,16 +30,20 @@ namespace System.Management
                 return oObject;
             }).ToList());
         }
+
+        public void Dispose() { }
     }
 
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         internal readonly Dictionary<string, object> moProperties = new Dictionary<string, object>();
 
         public object this[string sPropertyName] => moProperties[sPropertyName];
+
+        public void Dispose() { }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> mlstObjects;
 
@@ -51,5 +56,7 @@ namespace System.Management
         {
             return mlstObjects.GetEnumerator();
         }
+
+        public void Dispose() { }
     }
 }

@@ -14,6 +14,22 @@ namespace Wrench_Utilities.Tests
         }
 
         [Fact]
+        public void AuditChange_NamesEachFieldAndTakesAnEmptyCodeAsAddedOrRemoved()
+        {
+            moTools.AuditChange("ORDER_RULE_SET", "RULE_SET_TYPE", "", "1");
+            moTools.AuditChange("ORDER_RULE_SET", "PROGRESS_VALUE_TYPE", "2", "");
+            moTools.AuditChange("RELATED_FILE", "REMARKS", "a", "b");
+            moTools.AuditChange("ORDER_DETAILS", "COMPLETE_TASK_ON_LINKED_DOC_WF_COMPLETE", "0", "1");
+
+            Assert.Equal(new[] {
+                "Rule set type 'Parallel' added.",
+                "Progress calculated on 'Quantity' removed.",
+                "Remarks changed from 'a' to 'b'.",
+                "Complete task on completion of workflow of linked document is Enabled." }, moBaton.AuditChange);
+            Assert.Empty(moBaton.Messages.MessageDetails);
+        }
+
+        [Fact]
         public void AuditChange_HidesPasswordsReportsFlagsAndPlacesTheDescription()
         {
             moTools.AuditChange("ORDER_DETAILS", "MAIL_PASSWORD", "old", "new");

@@ -42,6 +42,9 @@ namespace Wrench_Utilities.Tests
 
             oTools.AuditChange(lstLogs, CEnumerator.Objects.Other, 7, 2, 6, sTableName: "LOGIN_DETAILS", sFilterCondition: "IP_ADDRESS = '10.0.0.1'");
             Assert.Equal("LOGIN_ID:7>null:Deleted; IP_ADDRESS:10.0.0.1>null:Deleted; LAST_ACCESS_TIME:2024-03-05 14:07:00>null:Deleted", Changes(lstLogs[1]));
+            oTools.AuditChange(lstLogs, CEnumerator.Objects.Other, 7, 2, 7, sTableName: "LOGIN_DETAILS", sKeyFieldName: "LOGIN_ID",
+                odSetParams: NewValues(("LOGIN_ID", CEnumerator.DBManager.DataTypes.Integer, int.MinValue.ToString())));
+            Assert.Equal("LOGIN_ID:7>null:Edited", Changes(lstLogs[2]));
             Assert.Equal(0, oBaton.Messages.Count);
             List<string> lstMessages = new List<string>(); oTools.ExitHandler(null, ref lstMessages);
         }

@@ -43,6 +43,27 @@ namespace Wrench_Utilities.Tests
             }
         }
 
+        /// <summary>
+        /// A typed data set, which leaves its schema out of the serialized data.
+        /// </summary>
+        [Serializable]
+        public class TypedDataSet : DataSet
+        {
+            public TypedDataSet() { }
+            protected TypedDataSet(System.Runtime.Serialization.SerializationInfo oInfo, System.Runtime.Serialization.StreamingContext oContext) : base(oInfo, oContext) { }
+            public override SchemaSerializationMode SchemaSerializationMode { get; set; } = SchemaSerializationMode.ExcludeSchema;
+        }
+
+        [Fact]
+        public void ZipDataSet_UnzipsATypedDataSet()
+        {
+            DataSet oResult = null;
+
+            moTools.UnzipToDataSet(moTools.ZipDataSet(new TypedDataSet()), ref oResult);
+
+            Assert.IsType<TypedDataSet>(oResult);
+        }
+
         [Fact]
         public void UnzipToDataSet_ThrowsOnBytesThatAreNotADeflatedDataSet()
         {

@@ -95,6 +95,7 @@ namespace Wrench_Utilities.Tests
             foreach (CEnumerator.Utilities.CustomDateFormat eFormat in new[] { CEnumerator.Utilities.CustomDateFormat.WithOutTime,
                 CEnumerator.Utilities.CustomDateFormat.DateOnly, CEnumerator.Utilities.CustomDateFormat.ConvertTo_MMM_dd_yyyy })
                 Assert.Equal("05-Mar-2024", oTools.FormatDate("2024-03-05 14:07:09", eFormat));
+            Assert.Equal("2024/03/05 14:07:09", oTools.FormatDate("2024-03-05 14:07:09"));
             List<string> lstMessages = new List<string>(); oTools.ExitHandler(null, ref lstMessages);
         }
 

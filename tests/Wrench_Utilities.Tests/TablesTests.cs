@@ -109,7 +109,7 @@ namespace Wrench_Utilities.Tests
         {
             Assert.Equal(new[] { 1, 1, 0 }, moTools.GetSingleProcessInputData(1, BulkInput()).Tables.Cast<DataTable>().Select(x => x.Rows.Count));
             Assert.Equal(1, moBaton.Messages.ProcessId);
-            Assert.Empty(moTools.GetSingleProcessInputData(1, new DataSet()).Tables);
+            Assert.Throws<NucleusException>(() => moTools.GetSingleProcessInputData(1, new DataSet()));
 
             Assert.Empty(moTools.GetSingleProcessInputData(1, new List<int> { 1, 2 }));
         }
@@ -120,7 +120,7 @@ namespace Wrench_Utilities.Tests
             dynamic oItems = new List<object> { "a", null, "b" }, oMixed = new List<object> { "a", 1 };
 
             Assert.Equal(new[] { "a", "b" }, moTools.CreateGenericArray<string>(ref oItems));
-            Assert.Null(moTools.CreateGenericArray<string>(ref oMixed));
+            Assert.ThrowsAny<Exception>(() => moTools.CreateGenericArray<string>(ref oMixed));
             Assert.Equal(new List<string> { "x", "a", "b" }, moTools.CreateGenericCollectionObject(new List<string> { "x" }, new[] { "a", null, "b" }));
             Assert.Equal(new List<string> { "a" }, moTools.CreateGenericCollectionObject<string>(null, new[] { "a" }));
         }

@@ -55,6 +55,7 @@ namespace Wrench_Utilities.Tests
             DataSet oInput = Input();
 
             Assert.Empty(Validate(Modules.PROCESS, oInput, "INPUT_MAIN", "PROCESS_ID,AGE", "NAME", "Int32,Int32", true));
+            Assert.Empty(Validate(Modules.PROCESS, oInput, "INPUT_MAIN", "PROCESS_ID, AGE", "NAME", "Int32, Int32", true));
             Assert.Equal(3, oInput.Tables["INPUT_MAIN"].Columns.Count);
         }
 
