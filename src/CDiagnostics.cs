@@ -238,6 +238,8 @@ namespace Wrench_Utilities
 
             try
             {
+                // The shared values are written under oLock, as in the assign and reset methods.
+                oLock.WaitOne();
                 //DiagnosisExpirtDate and Diagnishis Type
                 oDataSet = oDBManager.GetData(Wrench_SQLBank.CSQLManager.GetSQL(Wrench_Shared.CEnumerator.Modules.Utilities, 282), false);
                 // With no settings row, the shared values are left as they were, so an earlier
@@ -266,13 +268,12 @@ namespace Wrench_Utilities
                         Wrench_Shared.CConstants.miPerfDiagnostics = -1;
                         Wrench_Shared.CConstants.miQueryAnalyse = -1;
                         // This branch sets the threshold to 1000, while ResetDiagnosticsVariables
-                        // sets it to 100000; the two resets do not agree. These writes are not
-                        // taken under oLock.
+                        // sets it to 100000; the two resets do not agree.
                         Wrench_Shared.CConstants.miQueryAnalyseExecTimeInMilliSecs = 1000;
                     }
                 }                
             }
-            finally { oDBManager = null; }
+            finally { oLock.ReleaseMutex(); oDBManager = null; }
         }
         #endregion
     }

@@ -159,6 +159,8 @@ namespace Wrench_Utilities
                                 }
                                 else if (liReturnValue != null && int.Parse(liReturnValue.ToString()) == -1)
                                 {
+                                    // A failure replaces the Success of an earlier row.
+                                    returnValue = CEnumerator.ReturnCode.Failed;
                                     // Errors are reported only when forwarding is disabled. With
                                     // forwarding enabled, a failure stays silent and the finally
                                     // block turns it into LoopbackSuccess.

@@ -42,8 +42,8 @@ namespace Wrench_Utilities
                 if (columnPropPairs.Count > 0)
                 {
                     DataTable dataTable = GetTableFromObject(obj, typeof(T), tableName, schemaDataSet);
-                    //final populated table merged with DataSet and changes accepted
-                    schemaDataSet.Merge(dataTable, true, MissingSchemaAction.Ignore);
+                    //final populated table merged with DataSet and changes accepted; a table missing from the schema is skipped
+                    if (dataTable != null) schemaDataSet.Merge(dataTable, true, MissingSchemaAction.Ignore);
 
                     // This marks the top-level rows as Unchanged. The nested-table merges below
                     // come after it and are not accepted here, so those rows keep their Added
@@ -99,10 +99,10 @@ namespace Wrench_Utilities
                 //To obtain a new DataRow with the same schema as the DataTable
                 DataRow dataRow = dataTable.NewRow();
 
-                //if IEnumerable T is assigned from type System.Collections.Generic.IEnumerable, which means List for this project, execute the loop where to populate every value of the LIST
-                if (typeof(T).IsAssignableFrom(typeof(System.Collections.Generic.IEnumerable<T>)))
+                //if IEnumerable T is assigned from type System.Collections.Generic.IEnumerable and obj is a collection, which means List for this project, execute the loop where to populate every value of the LIST
+                if (typeof(T).IsAssignableFrom(typeof(System.Collections.Generic.IEnumerable<T>)) && obj is System.Collections.IEnumerable)
                 {
-                    List<T> items = (obj as IEnumerable<T>).ToList();
+                    List<T> items = (obj as System.Collections.IEnumerable).Cast<T>().ToList();
                     if (items != null && items.Count > 0)
                     {
                         // Properties are read from the first element's runtime type, so every

@@ -22,6 +22,11 @@ namespace Wrench_Utilities.Tests
         [DataSetColumn(MappedColumnName = "ITEM")] public string Item { get; set; }
     }
 
+    public class MappedHeader
+    {
+        [DataSetTable(MappedTableName = "LINE")] public MappedLine Line { get; set; }
+    }
+
     public class DataSetMapperTests
     {
         private static DataSet Schema()
@@ -46,6 +51,9 @@ namespace Wrench_Utilities.Tests
 
             Assert.Equal(new object[] { 7L, "none", DBNull.Value }, Assert.Single(oData.Tables["ORDER"].Rows.Cast<DataRow>()).ItemArray);
             Assert.Equal(new[] { new object[] { 1, "Bolt" }, new object[] { 2, DBNull.Value } }, oData.Tables["LINE"].Rows.Cast<DataRow>().Select(r => r.ItemArray));
+
+            oData = new DataSetMapper().MakeDataSet(new MappedHeader { Line = new MappedLine { No = "5", Item = "Pin" } }, Schema());
+            Assert.Equal(new object[] { 5, "Pin" }, Assert.Single(oData.Tables["LINE"].Rows.Cast<DataRow>()).ItemArray);
         }
 
         [Fact]

@@ -65,6 +65,8 @@ namespace Wrench_Utilities.Tests
             AddHook(oDb, 1, "COrder", "Save", 1, "OrderHook", "Fail", 0);
             AddHook(oDb, 2, "COrder", "Save", 1, "OrderHook", "FailQuietly", 0);
             AddHook(oDb, 3, "COrder", "Save", 1, "OrderHook", "Fail", 1);
+            AddHook(oDb, 4, "CInvoice", "Post", 1, "OrderHook", "Succeed", 0);
+            AddHook(oDb, 5, "CInvoice", "Post", 1, "OrderHook", "Fail", 0);
 
             Assert.NotEqual(CEnumerator.ReturnCode.Success, Run(new ManageWEI { WEI_CONFIG_ID = 1 }, out List<string> lstMessages));
             Assert.Equal(new List<string> { "<ID : 0> The order is locked." }, lstMessages);
@@ -74,6 +76,10 @@ namespace Wrench_Utilities.Tests
 
             Assert.Equal(CEnumerator.ReturnCode.LoopbackSuccess, Run(new ManageWEI { WEI_CONFIG_ID = 3 }, out lstMessages));
             Assert.Empty(lstMessages);
+
+            // A later row's failure is not hidden by an earlier row's success.
+            Assert.NotEqual(CEnumerator.ReturnCode.Success, Run(new ManageWEI { CLASS_NAME = "CInvoice", METHOD_NAME = "Post", MODULE_ID = 5, MODE = 1 }, out lstMessages));
+            Assert.Equal(new List<string> { "<ID : 0> The order is locked." }, lstMessages);
         }
 
         [Fact]
