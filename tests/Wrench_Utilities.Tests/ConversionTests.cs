@@ -50,7 +50,9 @@ namespace Wrench_Utilities.Tests
         public class TypedDataSet : DataSet
         {
             public TypedDataSet() { }
+#pragma warning disable SYSLIB0051
             protected TypedDataSet(System.Runtime.Serialization.SerializationInfo oInfo, System.Runtime.Serialization.StreamingContext oContext) : base(oInfo, oContext) { }
+#pragma warning restore SYSLIB0051
             public override SchemaSerializationMode SchemaSerializationMode { get; set; } = SchemaSerializationMode.ExcludeSchema;
         }
 
