@@ -100,9 +100,9 @@ namespace Wrench_Utilities
                 DataRow dataRow = dataTable.NewRow();
 
                 //if IEnumerable T is assigned from type System.Collections.Generic.IEnumerable and obj is a collection, which means List for this project, execute the loop where to populate every value of the LIST
-                if (typeof(T).IsAssignableFrom(typeof(System.Collections.Generic.IEnumerable<T>)) && obj is System.Collections.IEnumerable)
+                if (typeof(T).IsAssignableFrom(typeof(System.Collections.Generic.IEnumerable<T>)) && obj is System.Collections.IEnumerable oCollection)
                 {
-                    List<T> items = (obj as System.Collections.IEnumerable).Cast<T>().ToList();
+                    List<T> items = oCollection.Cast<T>().ToList();
                     if (items != null && items.Count > 0)
                     {
                         // Properties are read from the first element's runtime type, so every
