@@ -8,38 +8,15 @@ namespace Wrench_Shared
         public enum ReturnCode
         {
             Failed = -1,
-            Failure = Failed,
-            Error = Failed,
             Success = 1,
-            SUCCESS = Success,
-            Successful = Success,
             NoDataFound = 2,
             LoopbackSuccess = 3
         }
 
-        /// <summary>
-        /// Every entry name is Start and every exit name is Finish: each entry trace pairs with an exit trace.
-        /// </summary>
         public enum DiagnosisTrigger
         {
             Start = 0,
-            Entry = Start,
-            Enter = Start,
-            STARTUP = Start,
-            STARTMETHOD = Start,
-            MethodStart = Start,
-            MethodBegin = Start,
-            METHOD_ENTER = Start,
-            DESC_METHOD_ENTER = Start,
-            EnteringMethod = Start,
-            Finish = 1,
-            Exit = Finish,
-            EXIT = Finish,
-            ENDMETHOD = Finish,
-            MethodEnd = Finish,
-            METHOD_EXIT = Finish,
-            DESC_METHOD_EXIT = Finish,
-            ExitingMethod = Finish
+            Finish = 1
         }
 
         /// <summary>
@@ -262,26 +239,20 @@ namespace Wrench_Shared
         public class DBManager
         {
             /// <summary>
-            /// The names give the column type as "System." + ToString(), so Integer, Number and INT are Int32.
+            /// The names give the column type as "System." + ToString().
             /// </summary>
             public enum DataTypes
             {
                 Int32 = 1,
-                Integer = Int32,
-                Number = Int32,
-                INT = Int32,
                 String = 0,
-                STRING = String,
                 Double = 3,
                 DateTime = 4,
-                DATETIME = DateTime,
                 Boolean = 5
             }
 
             public enum DBOperators
             {
-                Equalto = 0,
-                EQUAL = Equalto
+                Equalto = 0
             }
         }
 

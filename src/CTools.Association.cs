@@ -18,7 +18,7 @@ namespace Wrench_Utilities
 
             try
             {
-                loDiag.WrenchDiagnosis(Wrench_Shared.CEnumerator.DiagnosisTrigger.Entry);
+                loDiag.WrenchDiagnosis(Wrench_Shared.CEnumerator.DiagnosisTrigger.Start);
                 
                 // Each group of cases sets both values together, so a new document type needs its
                 // own association type and message number here.
@@ -85,7 +85,7 @@ namespace Wrench_Utilities
             finally
             {
                 // Runs on every path so that each entry trace is paired with an exit trace.
-                loDiag.WrenchDiagnosis(Wrench_Shared.CEnumerator.DiagnosisTrigger.Exit);
+                loDiag.WrenchDiagnosis(Wrench_Shared.CEnumerator.DiagnosisTrigger.Finish);
                 loDiag = null;
                 loMsgParams = null;
             }

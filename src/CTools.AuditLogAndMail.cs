@@ -21,7 +21,7 @@ namespace Wrench_Utilities
             List<CMessageDetail> _CMessageDetail = new List<CMessageDetail>();
             try
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodStart);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (liMessageDetail != null && liMessageDetail.Count > 0)
                 {
                     for (int iIndex = 0; iIndex < liMessageDetail.Count; iIndex++)
@@ -56,7 +56,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodEnd);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 _Diagnostics = null;
                 dList = null;
                 _CMessageDetail = null;
@@ -97,7 +97,7 @@ namespace Wrench_Utilities
 
             try
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodStart);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 if (oDrInputDate != null && oDrOldDate != null)
                 {
@@ -142,7 +142,7 @@ namespace Wrench_Utilities
 
             finally
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodEnd);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 _Diagnostics = null;
                 _CDBManager = null;
             }
@@ -254,13 +254,13 @@ namespace Wrench_Utilities
         public string GetLanguageSpecificField(string sFieldName)
         {
             CDiagnostics _Diagnostics = new CDiagnostics(ref moBaton);
-            CEnumerator.ReturnCode eReturn = CEnumerator.ReturnCode.Error;
+            CEnumerator.ReturnCode eReturn = CEnumerator.ReturnCode.Failed;
             string sReqField = sFieldName;
             List<string> lstMessage = null;
             string sLanguage = string.Empty;
             try
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodStart);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 sLanguage = moBaton.msLanguage.Trim();
                 if ((Enum.IsDefined(typeof(CEnumerator.Language), sLanguage.ToLower().Replace("-", "_"))) && (sLanguage != "en-US"))
@@ -275,11 +275,11 @@ namespace Wrench_Utilities
                 lstMessage = new List<string>();
                 lstMessage.Add(err.Message);
                 moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Utilities, 1, lstMessage, 1));
-                eReturn = CEnumerator.ReturnCode.Error;
+                eReturn = CEnumerator.ReturnCode.Failed;
             }
             finally
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodEnd);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 _Diagnostics = null;
                 lstMessage = null;
 
@@ -383,7 +383,7 @@ namespace Wrench_Utilities
             bool bChangeExists = false;
             try
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodStart);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 _LogDetails.OBJECT_TYPE = (int)eObjectType;
                 _LogDetails.OBJECT_ID = iObjectID;
@@ -637,7 +637,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodEnd);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
 
                 _Diagnostics = null;
                 lstMessage = null;
@@ -648,7 +648,7 @@ namespace Wrench_Utilities
         {
             CDiagnostics _Diagnostics = new CDiagnostics(ref moBaton);
 
-            CEnumerator.ReturnCode eRetVal = CEnumerator.ReturnCode.Error;
+            CEnumerator.ReturnCode eRetVal = CEnumerator.ReturnCode.Failed;
 
             List<string> lstMessage = null;
 
@@ -656,7 +656,7 @@ namespace Wrench_Utilities
 
             try
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodStart);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 _CWEIManager = new CWEIManager(ref moBaton);
 
@@ -680,7 +680,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodEnd);
+                _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 _Diagnostics = null;
                 lstMessage = null;
                 _CWEIManager = null;

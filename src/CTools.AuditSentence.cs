@@ -51,7 +51,7 @@ namespace Wrench_Utilities
 
             try
                 {
-                objWDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodBegin);
+                objWDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // Null values are normalized to empty strings so that the later Length checks and
                 // string switches never see null.
                 if (sOldValue == null)
@@ -2217,9 +2217,9 @@ namespace Wrench_Utilities
             }
             finally
                 {
-                    // Closes the MethodBegin diagnosis that was opened at the start, on both the
+                    // Closes the Start diagnosis that was opened at the start, on both the
                     // success path and the failure path.
-                    objWDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.MethodEnd);
+                    objWDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                     objWDiagnostics = null;
                     loMsgParam = null;
                 }

@@ -39,7 +39,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 // A null or empty table returns an empty string, not an empty table element.
                 if (oDtDetails != null && oDtDetails.Rows.Count > 0)
@@ -84,7 +84,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnosis = null;
 
             }
@@ -102,7 +102,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 // Only the first row is shown. Each column becomes one line of name, separator and
                 // value. Later rows are ignored.
@@ -125,7 +125,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnosis = null;
 
             }
@@ -142,7 +142,7 @@ namespace Wrench_Utilities
             string sHTMLTable = string.Empty; string sContent = string.Empty; ;
             try
             {
-                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (oDiDetails != null && oDiDetails.Count > 0)
                 {
                     sHTMLTable = "<table style='font-size: 11pt;font-style: normal;font-family: Calibri;'>";
@@ -164,7 +164,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnosis = null;
             }
             return sHTMLTable;
@@ -270,7 +270,7 @@ namespace Wrench_Utilities
         public CEnumerator.ReturnCode GetServerCredentials(int iServerId, ref NetworkCredential oCredentials)
         {
 
-            CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.Failure;
+            CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.Failed;
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
             CDBManager oDbMgr = null;
             CCryptography oCrypto = null;
@@ -283,7 +283,7 @@ namespace Wrench_Utilities
             string sDomain = string.Empty;
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
 
                 oDbMgr = new CDBManager(ref moBaton);
@@ -343,7 +343,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
                 oDbMgr = null;
                 odsServers = null;
@@ -403,7 +403,7 @@ namespace Wrench_Utilities
             byte[] bytes = null;
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 // The stream is copied in 32 KB blocks into a new MemoryStream that replaces
                 // whatever roMSUnzipped held. Read returning 0 marks the end of the stream.
@@ -422,7 +422,7 @@ namespace Wrench_Utilities
             finally
             {
                 bytes = null;
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
             }
         }
@@ -433,7 +433,7 @@ namespace Wrench_Utilities
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 double oTestDouble;
                 bool isNum;
@@ -451,7 +451,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
             }
         }
@@ -463,7 +463,7 @@ namespace Wrench_Utilities
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // The check requires exactly one "@", with letters, digits, "_", "-" or "." on
                 // each side. No dot is required after the "@", so "a@b" passes. A null input
                 // throws.
@@ -476,7 +476,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
             }
         }
@@ -509,7 +509,7 @@ namespace Wrench_Utilities
             bool bCyclicRef = false;
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 // sParentList holds every ID already seen on the current chain. Meeting one again
                 // means the chain loops back, e.g. A→B→C→A, so the cycle flag is set and the walk
@@ -563,16 +563,16 @@ namespace Wrench_Utilities
 
                 // Failure is returned and the exception text is added to the baton messages.
                 // Callers must check the return code, because the cycle flag stays unchanged.
-                eRetCode = CEnumerator.ReturnCode.Failure;
+                eRetCode = CEnumerator.ReturnCode.Failed;
                 lsParam = new List<string>();
                 lsParam.Add(ex.Message);
                 moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities,
-                    (int)CEnumerator.Messages.Nucleus_Util_General_Exception, lsParam), "", -1, -1, string.Empty, 1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failure);
+                    (int)CEnumerator.Messages.Nucleus_Util_General_Exception, lsParam), "", -1, -1, string.Empty, 1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failed);
 
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
                 lsParam = null;
 
@@ -605,7 +605,7 @@ namespace Wrench_Utilities
             List<string> sParentList = new List<string>();
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 // An empty table gives NoDataFound and leaves the cycle flag untouched.
                 if (oDtInput.Rows.Count == 0)
@@ -617,8 +617,8 @@ namespace Wrench_Utilities
                 {
                     moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities,
                    (int)CEnumerator.Messages.Nucleus_Utilities_InvalidInput), "", -1, -1, string.Empty,
-                   1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failure);
-                    eRetCode = CEnumerator.ReturnCode.Failure;
+                   1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failed);
+                    eRetCode = CEnumerator.ReturnCode.Failed;
                     return eRetCode;
                 }
                 // Both column names must exist, or every later Select filter would throw.
@@ -626,8 +626,8 @@ namespace Wrench_Utilities
                 {
                     moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities,
                     (int)CEnumerator.Messages.Nucleus_Utilities_InvalidInput), "", -1, -1, string.Empty,
-                    1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failure);
-                    eRetCode = CEnumerator.ReturnCode.Failure;
+                    1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failed);
+                    eRetCode = CEnumerator.ReturnCode.Failed;
                     return eRetCode;
                 }
                 // LINK_SL_NO is added to the caller's table and stays there after the call. Its
@@ -667,16 +667,16 @@ namespace Wrench_Utilities
             }
             catch (Exception ex)
             {
-                eRetCode = CEnumerator.ReturnCode.Failure;
+                eRetCode = CEnumerator.ReturnCode.Failed;
                 lsParam = new List<string>();
                 lsParam.Add(ex.Message);
                 moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities,
-                    (int)CEnumerator.Messages.Nucleus_Util_General_Exception, lsParam), "", -1, -1, string.Empty, 1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failure);
+                    (int)CEnumerator.Messages.Nucleus_Util_General_Exception, lsParam), "", -1, -1, string.Empty, 1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failed);
 
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
                 lsParam = null;
                 sParentList = null;
@@ -707,7 +707,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 if (sTable_Name.Trim().Length > 0 && sFields.Trim().Length > 0 && sDataTypes.Trim().Length > 0)
                 {
@@ -794,7 +794,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
 
                 oDiagn = null;
 
@@ -829,7 +829,7 @@ namespace Wrench_Utilities
                 lsParam = new List<string>();
                 lsParam.Add(ex.Message);
                 moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities,
-                    (int)CEnumerator.Messages.Nucleus_Util_General_Exception, lsParam), "", -1, -1, string.Empty, 1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failure);
+                    (int)CEnumerator.Messages.Nucleus_Util_General_Exception, lsParam), "", -1, -1, string.Empty, 1, null, CEnumerator.MessageType.Error, null, CEnumerator.ReturnCode.Failed);
             }
             finally
             {
@@ -849,7 +849,7 @@ namespace Wrench_Utilities
             DataSet odsSettings = null;
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // With no input date, the current local time is converted to the client time zone
                 // and returned. No settings are read in that case.
                 if (string.IsNullOrEmpty(sDateValue))
@@ -888,7 +888,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
                 oDbMgr = null;
                 odsSettings = null;
@@ -911,7 +911,7 @@ namespace Wrench_Utilities
             List<CMessageDetail> liMessages = new List<CMessageDetail>();
             try
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 for (int i = 0; i < liMessageDetail.Count; i++)
                 {
                     // Baton messages are gathered by ProcessId. The same ProcessId listed twice
@@ -949,7 +949,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
                 diProcessIds = null;
                 liMessages = null;

@@ -38,7 +38,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (iLoginID > 0)
                 {
                     oMessageParams = new List<string>();
@@ -76,7 +76,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oDBManager = null;
                 oDSIPInformation = null;
@@ -101,7 +101,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 // A null login name throws NullReferenceException here, not the message exception.
                 if (sLoginName.Length < 1)
@@ -117,15 +117,15 @@ namespace Wrench_Utilities
                 {
                     // The login name is upper-cased before matching, so the stored LOGIN_NAME
                     // values must be upper-case for a match. Group 1 counts as the admin group.
-                    CSQLManager.MakeParm(ref oParameters, "LOGIN_NAME", CEnumerator.DBManager.DataTypes.STRING, sLoginName.ToUpper(), CEnumerator.DBManager.DBOperators.EQUAL);
-                    CSQLManager.MakeParm(ref oParameters, "GROUP_CODE", CEnumerator.DBManager.DataTypes.INT, "1", CEnumerator.DBManager.DBOperators.EQUAL);
+                    CSQLManager.MakeParm(ref oParameters, "LOGIN_NAME", CEnumerator.DBManager.DataTypes.String, sLoginName.ToUpper(), CEnumerator.DBManager.DBOperators.Equalto);
+                    CSQLManager.MakeParm(ref oParameters, "GROUP_CODE", CEnumerator.DBManager.DataTypes.Int32, "1", CEnumerator.DBManager.DBOperators.Equalto);
                     if ((oDBManager.GetRowCount("USERS_IN_GROUP", "LOGIN_NAME", oParameters)) >= 1)//Reason --> Admin is always admin.
                         bIsAdmin = true;
                 }
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oDBManager = null;
                 oParameters = null;
@@ -148,7 +148,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 oDBManager = new CDBManager(ref moBaton);
                 // -1 from GetFieldValue means no value was found for NATIVE_SERVER_ID. That case
                 // throws rather than returning the default of 0.
@@ -160,7 +160,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oDBManager = null;
             }
@@ -177,7 +177,7 @@ namespace Wrench_Utilities
         public CEnumerator.ReturnCode UpdateLastAccessTimeAndProcessStatus(int iLoginID, bool bProcessStatus)
         {
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
-            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failure;
+            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failed;
             CTools oTools = null;
             CDBManager oDBManager = null;
             DataSet oParameters = null;
@@ -188,7 +188,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // A login id of 0 still passes this check and is updated. Only negative ids are
                 // turned away.
                 if (iLoginID < 0)
@@ -201,12 +201,12 @@ namespace Wrench_Utilities
                 oTools = new CTools(ref moBaton);
                 // The access time is read with millisecond accuracy in year-month-day form. The
                 // SET clause is built with the local time zone.
-                CSQLManager.MakeParm(ref oParameters, "LAST_ACCESS_TIME", CEnumerator.DBManager.DataTypes.DATETIME, oTools.GetDate(CEnumerator.TimeAccuracy.MILLISECOND, false, CEnumerator.Utilities.CustomDateFormat.YEAR_MONTH_DAY), CEnumerator.DBManager.DBOperators.EQUAL);
+                CSQLManager.MakeParm(ref oParameters, "LAST_ACCESS_TIME", CEnumerator.DBManager.DataTypes.DateTime, oTools.GetDate(CEnumerator.TimeAccuracy.MILLISECOND, false, CEnumerator.Utilities.CustomDateFormat.YEAR_MONTH_DAY), CEnumerator.DBManager.DBOperators.Equalto);
                 // PROCESS_STATUS is stored as 1 or 0.
                 if (bProcessStatus)
-                    CSQLManager.MakeParm(ref oParameters, "PROCESS_STATUS", CEnumerator.DBManager.DataTypes.INT, "1", CEnumerator.DBManager.DBOperators.EQUAL);
+                    CSQLManager.MakeParm(ref oParameters, "PROCESS_STATUS", CEnumerator.DBManager.DataTypes.Int32, "1", CEnumerator.DBManager.DBOperators.Equalto);
                 else
-                    CSQLManager.MakeParm(ref oParameters, "PROCESS_STATUS", CEnumerator.DBManager.DataTypes.INT, "0", CEnumerator.DBManager.DBOperators.EQUAL);
+                    CSQLManager.MakeParm(ref oParameters, "PROCESS_STATUS", CEnumerator.DBManager.DataTypes.Int32, "0", CEnumerator.DBManager.DBOperators.Equalto);
 
                 sSetStatement = CSQLManager.GetSetStatement(TimeZoneInfo.Local, oParameters);
 
@@ -237,7 +237,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oTools = null;
                 oDBManager = null;
@@ -258,7 +258,7 @@ namespace Wrench_Utilities
         public CEnumerator.ReturnCode UpdateLastAccessTime(int iLoginID)
         {
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
-            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failure;
+            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failed;
             CTools oTools = null;
             CDBManager oDBManager = null;
             DataSet oParameters = null;
@@ -269,7 +269,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (iLoginID < 0)
                 {
                     moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.CORE, 2, null, 1));
@@ -278,7 +278,7 @@ namespace Wrench_Utilities
                 oParameters = new DataSet();
 
                 oTools = new CTools(ref moBaton);
-                CSQLManager.MakeParm(ref oParameters, "LAST_ACCESS_TIME", CEnumerator.DBManager.DataTypes.DATETIME, oTools.GetDate(CEnumerator.TimeAccuracy.MILLISECOND, false, CEnumerator.Utilities.CustomDateFormat.YEAR_MONTH_DAY), CEnumerator.DBManager.DBOperators.EQUAL);
+                CSQLManager.MakeParm(ref oParameters, "LAST_ACCESS_TIME", CEnumerator.DBManager.DataTypes.DateTime, oTools.GetDate(CEnumerator.TimeAccuracy.MILLISECOND, false, CEnumerator.Utilities.CustomDateFormat.YEAR_MONTH_DAY), CEnumerator.DBManager.DBOperators.Equalto);
 
                 sSetStatement = CSQLManager.GetSetStatement(TimeZoneInfo.Local, oParameters);
 
@@ -305,7 +305,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oTools = null;
                 oDBManager = null;
@@ -333,11 +333,11 @@ namespace Wrench_Utilities
             string DirStr = string.Empty;
             string DiagFileNamePath = string.Empty;
             string sAppendString = string.Empty;
-            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failure;
+            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failed;
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 oFileMgr = new CFileManager(ref moBaton);
                 // When the baton is null, nothing is written but Success is still returned.
                 if (moBaton != null)
@@ -367,11 +367,11 @@ namespace Wrench_Utilities
             }
             catch
             {
-                eReturnCode = CEnumerator.ReturnCode.Failure;
+                eReturnCode = CEnumerator.ReturnCode.Failed;
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oFileMgr = null;
             }
@@ -408,10 +408,10 @@ namespace Wrench_Utilities
             string sSingleValue = string.Empty;
   
             char cHeaderHeading = ' ';
-            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failure;
+            CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failed;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if ((oDtProperties == null) || (oDtProperties.Rows.Count == 0))
                 {
                     moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.WRENCH_UTILITIES, 2, null, 1));
@@ -567,7 +567,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
             return eReturnCode;
@@ -584,7 +584,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 int iLengthOfString = sString.Length;
                 if (iLengthOfString < iIength)
                 {
@@ -602,7 +602,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
         }
@@ -623,7 +623,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 oMac = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 //Win32_NetworkAdapterConfiguration namespace represnts network adapters configured on the machine (like ethernet adapter, IP-enabled network adaptes, dial-up adapters)
@@ -652,7 +652,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oMessageParams = null;
                 sMacIds = string.Empty;
@@ -689,7 +689,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oParams = null;
             }
@@ -719,7 +719,7 @@ namespace Wrench_Utilities
             DataRow oDRow = null;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EnteringMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 oIntModuleIds = new List<int>();
               
                 if (iModuleId >= 0)
@@ -782,12 +782,12 @@ namespace Wrench_Utilities
             }
             catch (Exception ex)
             {
-                eReturnCode = CEnumerator.ReturnCode.Failure;
+                eReturnCode = CEnumerator.ReturnCode.Failed;
                 moBaton.Messages.Add(ex.Message);
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ExitingMethod);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oTools = null;
             }

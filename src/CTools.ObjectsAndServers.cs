@@ -45,38 +45,38 @@ namespace Wrench_Utilities
             DataSet dsResult = null;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 switch (eObjectType)
                 {
                     case CEnumerator.Objects.Declaration_Document:
                         //PM Document
-                        CSQLManager.MakeParm(ref oDS, "IDOC_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "IDOC_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("DOC_INFO", "DOC_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Execution_Plan:
                     case CEnumerator.Objects.Execution_Task:
                         //PM Wbs
-                        CSQLManager.MakeParm(ref oDS, "TASK_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "TASK_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("WBS_DETAILS", "TASK_NAME", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Part:
                         //PM Part
-                        CSQLManager.MakeParm(ref oDS, "PART_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "PART_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("PART_MASTER", "PART_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Change_Request:
                         //PM Cr
-                        CSQLManager.MakeParm(ref oDS, "CR_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "CR_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("CR_MST", "CR_REF_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.DCN:
                         //PM Dcn
-                        CSQLManager.MakeParm(ref oDS, "DCN_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "DCN_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("DCN_MST", "DCN_REF_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Order:
                         //PM Order
-                        CSQLManager.MakeParm(ref oDS, "ORDER_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "ORDER_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("ORDER_MASTER", "ORDER_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Project:
@@ -104,7 +104,7 @@ namespace Wrench_Utilities
                         int iPartId = -1;
 
                         //Gets the parent part from BOM_HDR and its Part_No from PART_MASTER
-                        CSQLManager.MakeParm(ref oDS, "BOM_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "BOM_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         // The BOM is resolved in two steps: the parent part id comes from the BOM
                         // header, and that part's number is then read from PART_MASTER. If the
                         // header is not found, iPartId stays at -1 and the second lookup searches
@@ -114,12 +114,12 @@ namespace Wrench_Utilities
                         // A new DataSet is needed here so that the BOM_ID parameter does not carry
                         // over into the PART_MASTER lookup.
                         oDS = new DataSet();
-                        CSQLManager.MakeParm(ref oDS, "PART_ID", CEnumerator.DBManager.DataTypes.Integer, iPartId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "PART_ID", CEnumerator.DBManager.DataTypes.Int32, iPartId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("PART_MASTER", "PART_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Meeting:
                         //MOM
-                        CSQLManager.MakeParm(ref oDS, "MEETING_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "MEETING_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("MEETING_HEADER", "MEETING_REF_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Item_Report:
@@ -127,12 +127,12 @@ namespace Wrench_Utilities
                         break;
                     case CEnumerator.Objects.Workflow_Team:
                         //WorkFlowTeams
-                        CSQLManager.MakeParm(ref oDS, "WF_TEAM_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "WF_TEAM_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("WF_TEAM_MST", "WF_TEAM_NAME", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Trasmittal:
                         //PM Transmittal
-                        CSQLManager.MakeParm(ref oDS, "TRANS_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "TRANS_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("TRANSMITTAL_MST", "TRANS_REF_NO", ref s, Ds: oDS);
                         break;
                     case CEnumerator.Objects.WF_Posting:
@@ -143,13 +143,13 @@ namespace Wrench_Utilities
                         break;
                     case CEnumerator.Objects.CBS:
                         //CBS
-                        CSQLManager.MakeParm(ref oDS, "CBS_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "CBS_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("CBS_HEADER", "CBS_REF_NO", ref s, oDS);
 
                         break;
                     case CEnumerator.Objects.Blog_Post:
                         //Blog Posting
-                        CSQLManager.MakeParm(ref oDS, "POST_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "POST_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("BLOG_POST_DETAILS", "POST_TITLE", ref s, Ds: oDS);
                         break;
                     case CEnumerator.Objects.Workflow_Step:
@@ -160,7 +160,7 @@ namespace Wrench_Utilities
                         break;
                     case CEnumerator.Objects.MOM_Item_Report:
                         //MomItemReport
-                        CSQLManager.MakeParm(ref oDS, "ITEM_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "ITEM_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("MOM_DETAILS", "ITEM_DESCRIPTION", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Blog:
@@ -190,7 +190,7 @@ namespace Wrench_Utilities
                         break;
                     case CEnumerator.Objects.Purchase_Contract:
                         //PC
-                        CSQLManager.MakeParm(ref oDS, "ORDER_ID", CEnumerator.DBManager.DataTypes.Integer, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                        CSQLManager.MakeParm(ref oDS, "ORDER_ID", CEnumerator.DBManager.DataTypes.Int32, iObjectId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
                         oCDBManager.GetFieldValue<string>("ORDER_MASTER", "ORDER_NO", ref s, oDS);
                         break;
                     case CEnumerator.Objects.Supplementary_Contract:
@@ -221,7 +221,7 @@ namespace Wrench_Utilities
             {
                 // This is in the finally block so that callers never receive null.
                 s = s ?? string.Empty;  //To Avoid Null exception
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oDS = null;
                 oCDBManager = null;
@@ -246,7 +246,7 @@ namespace Wrench_Utilities
             string sSecondaryString = string.Empty;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                
                 // The width is the length of the longest label, measured up to the last separator
                 // in each line; a line without a separator counts as 0. An empty list makes Max
@@ -316,7 +316,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 sTemp = null;
             }
@@ -374,7 +374,7 @@ namespace Wrench_Utilities
             try
             {
 
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // If no table is passed in, one is created with the expected columns, so the first
                 // call can pass null and reuse the returned table on later calls.
                 if (oDtAffectivity == null)
@@ -416,7 +416,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 drAffectivity = null;
                 lstmessage = null;
@@ -432,18 +432,18 @@ namespace Wrench_Utilities
             DataTable dtAffectivity = new DataTable();
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 dtAffectivity.TableName = "AFFECTIVITY_DETAILS";
-                this.AddInputDataColumn(ref dtAffectivity, "PROCESS_ID", CEnumerator.DBManager.DataTypes.Integer, true);
-                this.AddInputDataColumn(ref dtAffectivity, "OBJECT_ID", CEnumerator.DBManager.DataTypes.Integer, true);
-                this.AddInputDataColumn(ref dtAffectivity, "OBJECT_TYPE", CEnumerator.DBManager.DataTypes.Integer, true);
-                this.AddInputDataColumn(ref dtAffectivity, "AFFECTIVITY", CEnumerator.DBManager.DataTypes.Integer, true);
+                this.AddInputDataColumn(ref dtAffectivity, "PROCESS_ID", CEnumerator.DBManager.DataTypes.Int32, true);
+                this.AddInputDataColumn(ref dtAffectivity, "OBJECT_ID", CEnumerator.DBManager.DataTypes.Int32, true);
+                this.AddInputDataColumn(ref dtAffectivity, "OBJECT_TYPE", CEnumerator.DBManager.DataTypes.Int32, true);
+                this.AddInputDataColumn(ref dtAffectivity, "AFFECTIVITY", CEnumerator.DBManager.DataTypes.Int32, true);
                 this.AddInputDataColumn(ref dtAffectivity, "COMMENTS", CEnumerator.DBManager.DataTypes.String, true);
             }
 
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
             return dtAffectivity;
@@ -459,7 +459,7 @@ namespace Wrench_Utilities
             string sServerURL = string.Empty;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // Ids of zero or below are rejected before any query is run.
                 if (iServerId <= 0)
                 {
@@ -472,7 +472,7 @@ namespace Wrench_Utilities
                 {
                     oCDBManager = new CDBManager(ref moBaton);
                     oDS = new DataSet();
-                    CSQLManager.MakeParm(ref oDS, "SERVER_ID", CEnumerator.DBManager.DataTypes.Integer, iServerId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                    CSQLManager.MakeParm(ref oDS, "SERVER_ID", CEnumerator.DBManager.DataTypes.Int32, iServerId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
 
                     // A lookup that reports Failed is turned into a NucleusException, so the
                     // method never quietly returns an empty URL on failure. A row that exists but
@@ -489,7 +489,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oCDBManager = null;
                 oDS = null;
@@ -504,7 +504,7 @@ namespace Wrench_Utilities
             string sServerURL = string.Empty;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (iServerId <= 0)
                 {
                     throw new NucleusException(CMsgManager.GetMessage(
@@ -516,7 +516,7 @@ namespace Wrench_Utilities
                 {
                     oCDBManager = new CDBManager(ref moBaton);
                     oDS = new DataSet();
-                    CSQLManager.MakeParm(ref oDS, "SERVER_ID", CEnumerator.DBManager.DataTypes.Integer, iServerId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                    CSQLManager.MakeParm(ref oDS, "SERVER_ID", CEnumerator.DBManager.DataTypes.Int32, iServerId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
 
                     // The column expression falls back to SERVER_URL when EXT_SERVER_URL is null
                     // or empty; the alias keeps the result column named SERVER_URL.
@@ -532,7 +532,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oCDBManager = null;
                 oDS = null;
@@ -547,7 +547,7 @@ namespace Wrench_Utilities
             string sServerURL = string.Empty;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (iServerId <= 0)
                 {
                     throw new NucleusException(CMsgManager.GetMessage(
@@ -559,7 +559,7 @@ namespace Wrench_Utilities
                 {
                     oCDBManager = new CDBManager(ref moBaton);
                     oDS = new DataSet();
-                    CSQLManager.MakeParm(ref oDS, "SERVER_ID", CEnumerator.DBManager.DataTypes.Integer, iServerId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
+                    CSQLManager.MakeParm(ref oDS, "SERVER_ID", CEnumerator.DBManager.DataTypes.Int32, iServerId.ToString(), CEnumerator.DBManager.DBOperators.Equalto);
 
                     // Unlike GetServerToServerURL, this has no fallback, so the result may be
                     // empty when no external URL is stored.
@@ -575,7 +575,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.DESC_METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oCDBManager = null;
                 oDS = null;
@@ -601,7 +601,7 @@ namespace Wrench_Utilities
             List<int> lstTargetPath = null;
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // Both ids must be positive; the walks treat 0 as the end of a parent chain.
                 if ((iSourceServerID <= 0) || (iTargerServerID <= 0))
                 {
@@ -696,7 +696,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oCDBManager = null;
                 oDS = null;
@@ -717,7 +717,7 @@ namespace Wrench_Utilities
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // Single quotes are doubled, as SQL string literals require, and the result is
                 // trimmed; the caller still has to add the surrounding quotes. A null input
                 // throws.
@@ -725,7 +725,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
         }
@@ -738,7 +738,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 sQuote = "\"";
                 // Returns Failed if any character that is reserved in Windows file names is
                 // present. A null input throws, is caught, and also returns Failed.
@@ -791,7 +791,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 sQuote = string.Empty;
             }
@@ -804,7 +804,7 @@ namespace Wrench_Utilities
             {
                 try
                 {
-                    oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                    oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                     // Each reserved file-name character, as well as tabs and line feeds, is
                     // replaced by a space, so the length of the name stays the same.
                     FileNameToBeCorrected = FileNameToBeCorrected.Replace("/", " ");
@@ -826,7 +826,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
             return FileNameToBeCorrected;
@@ -837,7 +837,7 @@ namespace Wrench_Utilities
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_ENTER);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 char t;
                 // Each listed punctuation character is wrapped in brackets so that it is matched
                 // literally in a SQL LIKE pattern. For example, "50%_off" becomes "50[%][_]off".
@@ -916,7 +916,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.METHOD_EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
             return os.ToString();

@@ -28,7 +28,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // Both custom formats use server local time and bypass the accuracy and time-zone
                 // options entirely.
                 if (customDateFormat == CEnumerator.Utilities.CustomDateFormat.DateTime)
@@ -69,7 +69,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDia = null;
             }
         }
@@ -88,7 +88,7 @@ namespace Wrench_Utilities
             DataRow[] oDRows;
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // The input must have at least one row in its first table and a non-negative
                 // process id. Otherwise a WorkFlow message is thrown instead of returning an empty
                 // set.
@@ -134,7 +134,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDRows = null;
                 oDia = null;
             }
@@ -259,7 +259,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 lstParams = new List<string>();
                 // The object name and the description column name are the two parameters
@@ -286,7 +286,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDia = null;
             }
 
@@ -305,7 +305,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 // Modules not listed here yield an empty description.
                 switch (eModule)
                 {
@@ -331,7 +331,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDia = null;
             }
 
@@ -349,20 +349,20 @@ namespace Wrench_Utilities
 
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 oDT.TableName = "PROCESS_DETAILS";
                 // All columns are added with the same settings and differ only in name and type.
                 // The column order here is the order the table exposes.
-                AddInputDataColumn(ref oDT, "PROCESS_ID", CEnumerator.DBManager.DataTypes.Number, true, false, null, null, null, false, false, 0);
+                AddInputDataColumn(ref oDT, "PROCESS_ID", CEnumerator.DBManager.DataTypes.Int32, true, false, null, null, null, false, false, 0);
                 AddInputDataColumn(ref oDT, "PROCESS_DESC", CEnumerator.DBManager.DataTypes.String, true, false, null, null, null, false, false, 0);
-                AddInputDataColumn(ref oDT, "OBJECT_TYPE", CEnumerator.DBManager.DataTypes.Number, true, false, null, null, null, false, false, 0);
-                AddInputDataColumn(ref oDT, "OBJECT_ID", CEnumerator.DBManager.DataTypes.Number, true, false, null, null, null, false, false, 0);
+                AddInputDataColumn(ref oDT, "OBJECT_TYPE", CEnumerator.DBManager.DataTypes.Int32, true, false, null, null, null, false, false, 0);
+                AddInputDataColumn(ref oDT, "OBJECT_ID", CEnumerator.DBManager.DataTypes.Int32, true, false, null, null, null, false, false, 0);
                 AddInputDataColumn(ref oDT, "OBJECT_DESC", CEnumerator.DBManager.DataTypes.String, true, false, null, null, null, false, false, 0);
-                AddInputDataColumn(ref oDT, "PROCESS_STATUS", CEnumerator.DBManager.DataTypes.Number, true, false, null, null, null, false, false, 0);
-                AddInputDataColumn(ref oDT, "ERROR_CODE", CEnumerator.DBManager.DataTypes.Number, true, false, null, null, null, false, false, 0);
+                AddInputDataColumn(ref oDT, "PROCESS_STATUS", CEnumerator.DBManager.DataTypes.Int32, true, false, null, null, null, false, false, 0);
+                AddInputDataColumn(ref oDT, "ERROR_CODE", CEnumerator.DBManager.DataTypes.Int32, true, false, null, null, null, false, false, 0);
                 AddInputDataColumn(ref oDT, "NUCLEUS_ERRORS_WARNINGS", CEnumerator.DBManager.DataTypes.String, true, false, null, null, null, false, false, 0);
-                AddInputDataColumn(ref oDT, "ERROR_TYPE", CEnumerator.DBManager.DataTypes.Number, true, false, null, null, null, false, false, 0);
+                AddInputDataColumn(ref oDT, "ERROR_TYPE", CEnumerator.DBManager.DataTypes.Int32, true, false, null, null, null, false, false, 0);
 
                 // The key spans process, object type, object id, object description and error
                 // code, so a process may hold one row per error code for the same object. A
@@ -371,7 +371,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDia = null;
             }
             return oDT;
@@ -400,7 +400,7 @@ namespace Wrench_Utilities
             List<string> lstParams = null;
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 if (oMainProcessDetail == null) oMainProcessDetail = new List<ProcessDetail>();
                 if (oMainProcessDetail != null)
                 {
@@ -468,7 +468,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDia = null; lstParams = null; oProcess = null; oError = null;
             }
             return oMainProcessDetail;
@@ -492,14 +492,14 @@ namespace Wrench_Utilities
         {
             CDiagnostics oDia = new CDiagnostics(ref moBaton);
             CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Failed;
-            CEnumerator.ReturnCode eTempProcessStatus = CEnumerator.ReturnCode.Successful;
+            CEnumerator.ReturnCode eTempProcessStatus = CEnumerator.ReturnCode.Success;
             DataRow[] oDrRows;
             DataRow oDrNewRow;
             List<string> lstParams = null;
 
             try
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Enter);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 if (oDtErrorsWarnings == null)
                 {
@@ -552,7 +552,7 @@ namespace Wrench_Utilities
                 // AcceptChanges commits the edit and insert, so callers see the table with no
                 // pending row states after each call.
                 oDtErrorsWarnings.AcceptChanges();
-                eReturnCode = CEnumerator.ReturnCode.Successful;
+                eReturnCode = CEnumerator.ReturnCode.Success;
             }
             catch (Exception e)
             {
@@ -564,7 +564,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                oDia.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDia = null;
                 oDrRows = null;
                 oDrNewRow = null;

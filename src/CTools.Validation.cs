@@ -43,7 +43,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTMETHOD);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 if (sValidationErrors == null)
                     sValidationErrors = new List<CMessage>();
@@ -498,7 +498,7 @@ namespace Wrench_Utilities
                     sValidationErrors.AddRange(oValidations);
                 }
 
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ENDMETHOD);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
 
                 sMsgArguments = null;
                 oDiagnostics = null;
@@ -535,7 +535,7 @@ namespace Wrench_Utilities
 			try
 			{
                 
-				oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTMETHOD);
+				oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
 				if (sValidationErrors == null)
 					sValidationErrors = new List<CMessage>();
@@ -570,7 +570,7 @@ namespace Wrench_Utilities
 			}
 			finally
 			{
-				oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.ENDMETHOD);
+				oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
 
 				sMsgArguments = null;
 				oMessage = null;

@@ -182,11 +182,11 @@ namespace Wrench_Utilities
                         moBaton.Messages.Add(CMsgManager.MakeMessageCritical(CMsgManager.GetMessage(CEnumerator.Modules.Utilities, 19, null)));
                     }
                     oDBManager.CloseDatabase();
-                    eRetVal = CEnumerator.ReturnCode.SUCCESS;
+                    eRetVal = CEnumerator.ReturnCode.Success;
                 }
                 else
                 {
-                    eRetVal = CEnumerator.ReturnCode.SUCCESS;
+                    eRetVal = CEnumerator.ReturnCode.Success;
                 }
                 #endregion
                 oDBManager = null;
@@ -254,7 +254,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 oFileManager = new CFileManager(ref moBaton);
 
@@ -291,7 +291,7 @@ namespace Wrench_Utilities
                     oFileManager.AppendAllTextIntoFile(sLogFilePath, sTxt);
                 }
 
-                eRetVal = CEnumerator.ReturnCode.SUCCESS;
+                eRetVal = CEnumerator.ReturnCode.Success;
             }
             catch
             {
@@ -300,7 +300,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oFileManager = null;
             }
@@ -319,7 +319,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 oFileManager = new CFileManager(ref moBaton);
                 sLogFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBTransactionLog_" + DateTime.Now.Date.ToString("dd-MM-yyyy") + ".txt");
@@ -347,7 +347,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oFileManager = null;
             }
@@ -365,7 +365,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 //Get messages related to ProcessId
                 lstMessageDetail = moBaton.Messages.MessageDetails.Where(x => x.ProcessId == (int)iProcessId).ToList();
 
@@ -384,7 +384,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
         }
@@ -403,7 +403,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 //Get messages related to ProcessId
                 lstMessageDetail = moBaton.Messages.MessageDetails.Where(x => x.ProcessId == (int)iProcessId).ToList();
 
@@ -428,7 +428,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
         }
@@ -446,7 +446,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 if (moBaton.Messages.ResponseProcessStatus.Count == 0)
                 {
@@ -507,7 +507,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 lstMsgDetail = null;
             }
@@ -524,7 +524,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 if (new[] { CEnumerator.MessageType.FORCE, CEnumerator.MessageType.RESPONSE }.Contains(eMessageType) && moBaton.Messages.ResponseProcessStatus.Count > 0)
                 {
@@ -576,7 +576,7 @@ namespace Wrench_Utilities
             {
                 if (dtProcessDetails == null)
                     dtProcessDetails = new DataTable();
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 lstMsgDetail = null;
             }
@@ -598,7 +598,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 oBinaryFormatterV = new BinaryFormatter();
                 oUnZippedMemoryStream = new MemoryStream();
@@ -625,7 +625,7 @@ namespace Wrench_Utilities
                 oZippedMemoryStream = null;
                 oDeflateStream = null;
                 ZipByteArr = null;
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 vdsData = null;
             }
@@ -643,7 +643,7 @@ namespace Wrench_Utilities
 
             try
             {
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.STARTUP);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
                 oZippedMemoryStreamV = new MemoryStream(baData);
                 oZippedMemoryStreamV.Seek(0, SeekOrigin.Begin);
@@ -669,7 +669,7 @@ namespace Wrench_Utilities
                 oUnZippedMemoryStreamV = null;
                 oDeflateStreamV = null;
                 oBinaryFormatterV = null;
-                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.EXIT);
+                oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
             }
         }

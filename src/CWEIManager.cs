@@ -69,7 +69,7 @@ namespace Wrench_Utilities
             
             try
             {
-                loDiag.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Entry);
+                loDiag.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 oDBManager = new CDBManager(ref moBaton);
                 oTools = new CTools(ref moBaton);
                 if (oManageWEI == null)
@@ -207,7 +207,7 @@ namespace Wrench_Utilities
             }
             finally
             {
-                loDiag.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Exit);
+                loDiag.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 loDiag = null;
                 loErrorMsgParams = null;
                 oDBManager = null;                

@@ -32,8 +32,8 @@ namespace Wrench_Utilities.Tests
             List<LogDetails> lstLogs = new List<LogDetails>();
 
             oTools.AuditChange(lstLogs, CEnumerator.Objects.Other, 7, 2, 5, sTableName: "LOGIN_DETAILS", sKeyFieldName: "LOGIN_ID",
-                odSetParams: NewValues(("IP_ADDRESS", CEnumerator.DBManager.DataTypes.String, "10.0.0.2"), ("LOGIN_ID", CEnumerator.DBManager.DataTypes.Integer, "7"),
-                    ("LAST_ACCESS_TIME", CEnumerator.DBManager.DataTypes.DateTime, "2024-03-06 09:30:00"), ("PROCESS_STATUS", CEnumerator.DBManager.DataTypes.Integer, "1"),
+                odSetParams: NewValues(("IP_ADDRESS", CEnumerator.DBManager.DataTypes.String, "10.0.0.2"), ("LOGIN_ID", CEnumerator.DBManager.DataTypes.Int32, "7"),
+                    ("LAST_ACCESS_TIME", CEnumerator.DBManager.DataTypes.DateTime, "2024-03-06 09:30:00"), ("PROCESS_STATUS", CEnumerator.DBManager.DataTypes.Int32, "1"),
                     ("CREATED_BY", CEnumerator.DBManager.DataTypes.String, "ADMIN")));
 
             LogDetails oLog = Assert.Single(lstLogs);
@@ -43,7 +43,7 @@ namespace Wrench_Utilities.Tests
             oTools.AuditChange(lstLogs, CEnumerator.Objects.Other, 7, 2, 6, sTableName: "LOGIN_DETAILS", sFilterCondition: "IP_ADDRESS = '10.0.0.1'");
             Assert.Equal("LOGIN_ID:7>null:Deleted; IP_ADDRESS:10.0.0.1>null:Deleted; LAST_ACCESS_TIME:2024-03-05 14:07:00>null:Deleted", Changes(lstLogs[1]));
             oTools.AuditChange(lstLogs, CEnumerator.Objects.Other, 7, 2, 7, sTableName: "LOGIN_DETAILS", sKeyFieldName: "LOGIN_ID",
-                odSetParams: NewValues(("LOGIN_ID", CEnumerator.DBManager.DataTypes.Integer, int.MinValue.ToString())));
+                odSetParams: NewValues(("LOGIN_ID", CEnumerator.DBManager.DataTypes.Int32, int.MinValue.ToString())));
             Assert.Equal("LOGIN_ID:7>null:Edited", Changes(lstLogs[2]));
             Assert.Equal(0, oBaton.Messages.Count);
             List<string> lstMessages = new List<string>(); oTools.ExitHandler(null, ref lstMessages);

@@ -129,7 +129,7 @@ namespace Wrench_Utilities.Tests
         {
             DataTable oTable = Links("12", "13", "24");
             bool bCyclic = false;
-            CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.Failure;
+            CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.Failed;
 
             Assert.True(Task.Run(() => eRetCode = moTools.CheckCyclicRefExists(ref oTable, ref bCyclic, "PARENT_ID", "CHILD_ID")).Wait(5000));
 
@@ -148,7 +148,7 @@ namespace Wrench_Utilities.Tests
             Assert.True(bCyclic);
 
             bCyclic = false;
-            Assert.Equal(CEnumerator.ReturnCode.Failure, moTools.CheckCyclicRefExists(ref oTable, ref bCyclic, "PARENT_ID", "NEXT_ID"));
+            Assert.Equal(CEnumerator.ReturnCode.Failed, moTools.CheckCyclicRefExists(ref oTable, ref bCyclic, "PARENT_ID", "NEXT_ID"));
             Assert.False(bCyclic);
             Assert.Equal((int)CEnumerator.Modules.Nucleus_Utilities * 10000 + (int)CEnumerator.Messages.Nucleus_Utilities_InvalidInput,
                 (int)Assert.Single(moBaton.Messages.MessageDetails).Message);

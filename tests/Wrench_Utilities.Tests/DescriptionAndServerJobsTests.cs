@@ -129,7 +129,7 @@ namespace Wrench_Utilities.Tests
                 Assert.Equal(CEnumerator.ReturnCode.NoDataFound, oTools.GetServerCredentials(3, ref oCredentials));
                 Assert.Null(oCredentials);
                 Assert.Equal(0, oBaton.Messages.Count);
-                Assert.Equal(CEnumerator.ReturnCode.Failure, oTools.GetServerCredentials(9, ref oCredentials));
+                Assert.Equal(CEnumerator.ReturnCode.Failed, oTools.GetServerCredentials(9, ref oCredentials));
                 Assert.Equal(Text(CEnumerator.Modules.Nucleus_Utilities, (int)CEnumerator.Messages.GetServerCredentialsException), (string)Assert.Single(oBaton.Messages.MessageDetails).Message);
                 List<string> lstMessages = new List<string>(); oTools.ExitHandler(null, ref lstMessages);
             }

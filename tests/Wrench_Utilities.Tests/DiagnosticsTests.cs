@@ -28,30 +28,20 @@ namespace Wrench_Utilities.Tests
     public class DiagnosticsTests
     {
         [Fact]
-        public void PerfDiagnostics_EachEntryAndExitAliasTimesTheCToolsMethod()
+        public void PerfDiagnostics_TimesTheCToolsMethod()
         {
             using var oSettings = new DiagnosticsSettings();
-            // GetDate traces Enter/Exit, ManageMessage STARTUP/EXIT, FileWriteMechanism MethodStart/MethodEnd.
-            var lstCalls = new List<(string, Action<CTools>)>
-            {
-                ("GetDate", t => t.GetDate()),
-                ("ManageMessage", t => { string s = ""; t.ManageMessage(1, ref s); }),
-                ("FileWriteMechanism", t => t.FileWriteMechanism("Worker", new List<CMessageDetail>(), null)),
-            };
-            foreach (var (sMethod, oCall) in lstCalls)
-            {
-                CConstants.miPerfDiagnostics = 1;
-                CBaton oBaton = new CBaton();
-                oCall(new CTools(ref oBaton));
-                Assert.Equal(2, oBaton.Diagnosis.Count);
-                Assert.StartsWith("<" + sMethod + " start>\t", oBaton.Diagnosis[0]);
-                Assert.Matches("^" + sMethod + "\t[0-9.E-]+ milliseconds\\.$", oBaton.Diagnosis[1]);
+            CConstants.miPerfDiagnostics = 1;
+            CBaton oBaton = new CBaton();
+            new CTools(ref oBaton).GetDate();
+            Assert.Equal(2, oBaton.Diagnosis.Count);
+            Assert.StartsWith("<GetDate start>\t", oBaton.Diagnosis[0]);
+            Assert.Matches("^GetDate\t[0-9.E-]+ milliseconds\\.$", oBaton.Diagnosis[1]);
 
-                CConstants.miPerfDiagnostics = -1;
-                oBaton = new CBaton();
-                oCall(new CTools(ref oBaton));
-                Assert.Empty(oBaton.Diagnosis);
-            }
+            CConstants.miPerfDiagnostics = -1;
+            oBaton = new CBaton();
+            new CTools(ref oBaton).GetDate();
+            Assert.Empty(oBaton.Diagnosis);
         }
 
         [Fact]

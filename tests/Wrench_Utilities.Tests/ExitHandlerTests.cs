@@ -24,7 +24,7 @@ namespace Wrench_Utilities.Tests
             moBaton.Messages.ProcessId = 3;
             moBaton.Messages.Add("second");
 
-            Assert.Equal(ReturnCode.SUCCESS, moTools.ExitHandler(null, ref mlstMessages));
+            Assert.Equal(ReturnCode.Success, moTools.ExitHandler(null, ref mlstMessages));
 
             Assert.Equal(new[] { "<ID : 0> The input data is not valid.", "<ID : 3> second" }, mlstMessages);
             Assert.Equal(0, moBaton.Messages.Count);
@@ -40,7 +40,7 @@ namespace Wrench_Utilities.Tests
             moBaton.moCMD = oConnection.CreateCommand();
             moBaton.moCMD.Transaction = oConnection.BeginTransaction();
 
-            Assert.Equal(ReturnCode.SUCCESS, moTools.ExitHandler(null, ref mlstMessages));
+            Assert.Equal(ReturnCode.Success, moTools.ExitHandler(null, ref mlstMessages));
 
             Assert.Null(moBaton.moCMD);
             Assert.Equal(ConnectionState.Closed, oConnection.State);
@@ -63,7 +63,7 @@ namespace Wrench_Utilities.Tests
             moBaton.Messages.Add(CMsgManager.GetMessage(Modules.TOOLS, 21), "CreatePart", 9, 3, "", (int)Objects.Part, null, MessageType.Error, null, ReturnCode.Failed);
             List<ProcessDetail> lstDetails = null;
 
-            Assert.Equal(ReturnCode.SUCCESS, moTools.ExitHandler(null, ref lstDetails));
+            Assert.Equal(ReturnCode.Success, moTools.ExitHandler(null, ref lstDetails));
 
             Assert.Equal(new[] { 7, 9 }, lstDetails.Select(x => x.ProcessId));
             Assert.Equal(((int)ReturnCode.Failed, 20), (lstDetails[0].ProcessStatus, Assert.Single(lstDetails[0].ErrorDetails).ErrorCode));
@@ -87,7 +87,7 @@ namespace Wrench_Utilities.Tests
             {
                 moBaton.Messages.ProcessId = 4;
                 moBaton.Messages.Add(CMsgManager.GetMessage(Modules.TOOLS, 20));
-                Assert.Equal(ReturnCode.SUCCESS, moTools.ExitHandler(null, ref mlstMessages, ref oTable, eType));
+                Assert.Equal(ReturnCode.Success, moTools.ExitHandler(null, ref mlstMessages, ref oTable, eType));
                 DataRow oRow = Assert.Single(oTable.Rows.Cast<DataRow>());
                 Assert.Equal(("PROCESS_DETAILS", 4, (int)ReturnCode.Failed, 20), (oTable.TableName, oRow["PROCESS_ID"], oRow["PROCESS_STATUS"], oRow["ERROR_CODE"]));
             }

@@ -73,8 +73,8 @@ namespace Wrench_Utilities.Tests
             CBaton oBaton = new CBaton();
             CTools oTools = new CTools(ref oBaton);
 
-            Assert.Equal(CEnumerator.ReturnCode.Failure, oTools.UpdateLastAccessTimeAndProcessStatus(-3, true));
-            Assert.Equal(CEnumerator.ReturnCode.Failure, oTools.UpdateLastAccessTime(-3));
+            Assert.Equal(CEnumerator.ReturnCode.Failed, oTools.UpdateLastAccessTimeAndProcessStatus(-3, true));
+            Assert.Equal(CEnumerator.ReturnCode.Failed, oTools.UpdateLastAccessTime(-3));
             Assert.All(oBaton.Messages.MessageDetails, d => Assert.Equal(Text(CEnumerator.Modules.CORE, 2), (string)d.Message));
             Assert.Equal(2, oBaton.Messages.Count);
         }

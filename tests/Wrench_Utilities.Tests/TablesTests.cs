@@ -17,7 +17,7 @@ namespace Wrench_Utilities.Tests
         {
             DataTable oTable = new DataTable();
             moTools.AddInputDataColumn(ref oTable, "ID", DataTypes.Int32, true, true);
-            moTools.AddInputDataColumn(ref oTable, "QTY", DataTypes.Number, false, false, "5", "Quantity", null, true);
+            moTools.AddInputDataColumn(ref oTable, "QTY", DataTypes.Int32, false, false, "5", "Quantity", null, true);
             moTools.AddInputDataColumn(ref oTable, "NAME", DataTypes.String, true, false, "none", null, null, false, true, 4);
             moTools.AddInputDataColumn(ref oTable, "PRICE", DataTypes.Double, true, false, "2");
             moTools.AddInputDataColumn(ref oTable, "DUE", DataTypes.DateTime, true, false, "2024-01-05");

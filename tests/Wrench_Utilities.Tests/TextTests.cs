@@ -102,7 +102,7 @@ namespace Wrench_Utilities.Tests
             Assert.Equal("Name  \tDescript\t\n" + new string('-', 31) + "\n<<Name\t<<Descri\t", sMessage);
 
             sMessage = "kept";
-            Assert.Equal(CEnumerator.ReturnCode.Failure, moTools.GenerateMessageFormat(new DataTable(), null, ref sMessage));
+            Assert.Equal(CEnumerator.ReturnCode.Failed, moTools.GenerateMessageFormat(new DataTable(), null, ref sMessage));
             Assert.Equal("kept", sMessage);
             Assert.Equal("The input is not valid.", (string)Assert.Single(moBaton.Messages.MessageDetails).Message);
         }
