@@ -32,7 +32,7 @@ namespace Wrench_Utilities
         public CEnumerator.ReturnCode ExitHandler(ManageWEI oManageWEI, ref List<string> rslClientMsgList, bool bIsFromThread = false)
         {
             CDBManager oDBManager = new CDBManager(ref moBaton);
-            CEnumerator.ReturnCode eRetVal = (CEnumerator.ReturnCode)unchecked((int)-1);
+            CEnumerator.ReturnCode eRetVal = CEnumerator.ReturnCode.Failed;
             string sLogFilePath = string.Empty, sMethodName = string.Empty, sTxt = string.Empty, sTxt2 = string.Empty;
             System.Diagnostics.StackTrace oStackTrace = null;
             CFileManager oFileManager = null;
@@ -201,7 +201,7 @@ namespace Wrench_Utilities
 
         public CEnumerator.ReturnCode ExitHandler(ManageWEI oManageWEI, ref List<ProcessDetail> rslClientProcessDetail)
         {
-            CEnumerator.ReturnCode eRetVal = (CEnumerator.ReturnCode)unchecked((int)-1);
+            CEnumerator.ReturnCode eRetVal = CEnumerator.ReturnCode.Failed;
             List<string> lstClientMsgList = new List<string>();
 
             try
@@ -223,7 +223,7 @@ namespace Wrench_Utilities
 
         public CEnumerator.ReturnCode ExitHandler(ManageWEI oManageWEI, ref List<string> rslClientMsgList, ref DataTable oDtProcessDetails, CEnumerator.MessageType eMessageType = CEnumerator.MessageType.FORCE)
         {
-            CEnumerator.ReturnCode eRetVal = (CEnumerator.ReturnCode)unchecked((int)-1);
+            CEnumerator.ReturnCode eRetVal = CEnumerator.ReturnCode.Failed;
             try
             {
                 oDtProcessDetails = ManageProcessDetails(eMessageType);
@@ -249,7 +249,7 @@ namespace Wrench_Utilities
 
             string sLogFilePath = string.Empty;
             string sTxt = string.Empty;
-            CEnumerator.ReturnCode eRetVal = (CEnumerator.ReturnCode)unchecked((int)-1);
+            CEnumerator.ReturnCode eRetVal = CEnumerator.ReturnCode.Failed;
             CFileManager oFileManager = null;
 
             try
@@ -296,7 +296,7 @@ namespace Wrench_Utilities
             catch
             {
                 // unexpected exception...
-                eRetVal = (CEnumerator.ReturnCode)unchecked((int)-1);
+                eRetVal = CEnumerator.ReturnCode.Failed;
             }
             finally
             {
@@ -489,14 +489,14 @@ namespace Wrench_Utilities
                                                     lstMsgDetail[i].ObjectType, lstMsgDetail[i].ObjectId, lstMsgDetail[i].ObjectDesc,
                                                     ((lstMsgDetail[i].Message != null && !string.IsNullOrEmpty((string)lstMsgDetail[i].Message)) ? (string)lstMsgDetail[i].Message : ""),
                                                     ((lstMsgDetail[i].Message != null && !string.IsNullOrEmpty((string)lstMsgDetail[i].Message)) ? (int)lstMsgDetail[i].Message : -1),
-                                                    ((lstMsgDetail[i].Message != null && !string.IsNullOrEmpty((string)lstMsgDetail[i].Message)) ? lstMsgDetail[i].Message.Type : (CEnumerator.ErrorType)unchecked((int)-1)),
+                                                    ((lstMsgDetail[i].Message != null && !string.IsNullOrEmpty((string)lstMsgDetail[i].Message)) ? lstMsgDetail[i].Message.Type : (CEnumerator.ErrorType)(-1)),
                                                     lstSubObject);
                             }
                         }
                         else  // if no messages exists
                         {
                             FillProcessDetails(lstProcessDetail, oProcessStatus.Key, oProcessStatus.Value,
-                                                "", (CEnumerator.Objects)unchecked((int)-1), unchecked((int)-1), "", "", unchecked((int)-1), (CEnumerator.ErrorType)unchecked((int)-1), null);
+                                                "", (CEnumerator.Objects)(-1), -1, "", "", -1, (CEnumerator.ErrorType)(-1), null);
                         }
                     }
                 }
@@ -594,7 +594,7 @@ namespace Wrench_Utilities
             MemoryStream oUnZippedMemoryStream = null,
                          oZippedMemoryStream = null;
             DeflateStream oDeflateStream = null;
-            byte[] ZipByteArr = null;
+            byte[] baUnZippedData = null;
 
             try
             {
@@ -607,12 +607,12 @@ namespace Wrench_Utilities
                 oBinaryFormatterV.Serialize(oUnZippedMemoryStream, vdsData);
                 vdsData = null;
 
-                ZipByteArr = oUnZippedMemoryStream.ToArray();
+                baUnZippedData = oUnZippedMemoryStream.ToArray();
                 oZippedMemoryStream = new MemoryStream();
 
                 oDeflateStream = new DeflateStream(oZippedMemoryStream, CompressionMode.Compress);
 
-                oDeflateStream.Write(ZipByteArr, 0, ZipByteArr.Length);
+                oDeflateStream.Write(baUnZippedData, 0, baUnZippedData.Length);
                 oDeflateStream.Flush();
                 oDeflateStream.Close();
 
@@ -624,7 +624,7 @@ namespace Wrench_Utilities
                 oUnZippedMemoryStream = null;
                 oZippedMemoryStream = null;
                 oDeflateStream = null;
-                ZipByteArr = null;
+                baUnZippedData = null;
                 oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 vdsData = null;
