@@ -50,16 +50,14 @@ namespace Wrench_Utilities
             Type[] oTypes = null;
             object objClass = null;           
             object[] parameters = new object[1];
-            object liReturnValue = null;
+            object loReturnValue = null;
             CDBManager oDBManager = null;
             string lsSQLStatement = string.Empty;
             CTools oTools = null;
             string lsWEI_PATH = string.Empty;
             string[] lsDateDetails = new string[4];
             List<String> loErrorMsgParams = null;
-            // Despite its name, this variable holds the row's WEI_CONFIG_ID. That value is passed
-            // to the hook.
-            int iCAN_CONTINUE_ON_FAILURE = -1;
+            int iWEI_CONFIG_ID = -1;
             CEnumerator.ReturnCode returnValue = CEnumerator.ReturnCode.Failed;
             List<string> loMsgParams = null;
             // Defaults to 1, so an unparsable or missing flag lets a failure fall through to
@@ -127,11 +125,11 @@ namespace Wrench_Utilities
 
                             if (liClassFlag == 1)
                             {
-                                int.TryParse(loDataSet.Tables[0].Rows[liIndex][CSQLAttributes.WEI_CONFIG_ID].ToString(), out iCAN_CONTINUE_ON_FAILURE);
+                                int.TryParse(loDataSet.Tables[0].Rows[liIndex][CSQLAttributes.WEI_CONFIG_ID].ToString(), out iWEI_CONFIG_ID);
                                 WEIReflection objWEIReflection = new WEIReflection
                                 {
                                     TOKEN = oManageWEI.TOKEN,
-                                    WEI_CONFIG_ID = iCAN_CONTINUE_ON_FAILURE,
+                                    WEI_CONFIG_ID = iWEI_CONFIG_ID,
                                     MODE = oManageWEI.MODE,
                                     PARAM_NAME = oManageWEI.PARAM_NAME,
                                     PARAM_VALUE = (List<object>)oManageWEI.PARAM_VALUE
@@ -139,14 +137,14 @@ namespace Wrench_Utilities
                                 parameters[0] = objWEIReflection;
                                 // The hook gets a single WEIReflection argument. Its return value
                                 // is read as an integer: 1 means success and -1 means failure.
-                                liReturnValue = objClass.GetType().InvokeMember(loDataSet.Tables[0].Rows[liIndex][CSQLAttributes.WEI_CLIENT_METHOD_NAME].ToString(),
+                                loReturnValue = objClass.GetType().InvokeMember(loDataSet.Tables[0].Rows[liIndex][CSQLAttributes.WEI_CLIENT_METHOD_NAME].ToString(),
                                                                                 BindingFlags.InvokeMethod,
                                                                                 null,
                                                                                 objClass,
                                                                                 parameters);
                                 // int.Parse throws on a non-numeric return value. Any other
                                 // number, or a null, leaves returnValue unchanged.
-                                if (liReturnValue != null && int.Parse(liReturnValue.ToString()) == 1)
+                                if (loReturnValue != null && int.Parse(loReturnValue.ToString()) == (int)CEnumerator.ReturnCode.Success)
                                 {
                                     // The hook's outputs are copied back to the caller. An
                                     // existing response is kept when the hook sets none.
@@ -157,7 +155,7 @@ namespace Wrench_Utilities
                                         oManageWEI.OUTPUT_DATA_RESPONSE = objWEIReflection.OUTPUT_DATA_RESPONSE;
                                     returnValue = CEnumerator.ReturnCode.Success;
                                 }
-                                else if (liReturnValue != null && int.Parse(liReturnValue.ToString()) == -1)
+                                else if (loReturnValue != null && int.Parse(loReturnValue.ToString()) == (int)CEnumerator.ReturnCode.Failed)
                                 {
                                     // A failure replaces the Success of an earlier row.
                                     returnValue = CEnumerator.ReturnCode.Failed;
