@@ -229,33 +229,33 @@ namespace Wrench_Utilities
         public void ManageDiagnostics()
         {
             CDBManager oDBManager = new CDBManager(ref moBaton);
-            CTools moTools = new CTools(ref moBaton);
+            CTools oTools = new CTools(ref moBaton);
 
             System.Data.DataSet oDataSet = null;
 
             String sWelcomeMessage = String.Empty;
-            Boolean ifActiveDiag = false;
+            Boolean bActiveDiag = false;
 
             try
             {
                 // The shared values are written under oLock, as in the assign and reset methods.
                 oLock.WaitOne();
-                //DiagnosisExpirtDate and Diagnishis Type
+                //DiagnosisExpiryDate and Diagnosis Type
                 oDataSet = oDBManager.GetData(Wrench_SQLBank.CSQLManager.GetSQL(Wrench_Shared.CEnumerator.Modules.Utilities, 282), false);
                 // With no settings row, the shared values are left as they were, so an earlier
                 // setting stays in force.
                 if (oDataSet != null && oDataSet.Tables.Count > 0 && oDataSet.Tables[0].Rows.Count > 0)
                 {
                     // A blank expiry leaves diagnostics off; only an expiry later than the current
-                    // time from GetDate turns them on. A past or unparsable date falls through to
+                    // time from GetDate turns them on. A past date falls through to
                     // the reset branch, and an unparsable one throws instead, leaving the shared
                     // values unchanged.
-                    if (oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString().Length > 0 && Convert.ToDateTime(oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString()) > Convert.ToDateTime(moTools.GetDate(Wrench_Shared.CEnumerator.TimeAccuracy.DateTimeSeconds)))
+                    if (oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString().Length > 0 && Convert.ToDateTime(oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString()) > Convert.ToDateTime(oTools.GetDate(Wrench_Shared.CEnumerator.TimeAccuracy.DateTimeSeconds)))
                     {
-                        ifActiveDiag = true;
+                        bActiveDiag = true;
                     }
 
-                    if (ifActiveDiag)
+                    if (bActiveDiag)
                     {
                         // A failed TryParse writes 0 into the shared value, which also turns that
                         // kind of timing off, because the timers only run when the flag equals 1.

@@ -407,12 +407,12 @@ namespace Wrench_Utilities
                     if (sObjectDesc.Length == 0) sObjectDesc = GetObjectDescription(eObjectType);
                     // Entries are matched on process id, object type, object id and object
                     // description; the first match is updated in place.
-                    var Query = oMainProcessDetail.Where(x => x.ProcessId == iProcessId && x.ObjectType == (int)eObjectType && x.ObjectId == iObjectId && x.ObjectDesc == sObjectDesc).FirstOrDefault();
-                    if (Query != null)
+                    var oExistingProcess = oMainProcessDetail.Where(x => x.ProcessId == iProcessId && x.ObjectType == (int)eObjectType && x.ObjectId == iObjectId && x.ObjectDesc == sObjectDesc).FirstOrDefault();
+                    if (oExistingProcess != null)
                     {
                         // A status of -1 means "leave the stored status unchanged". Any other
                         // value overwrites it, whether higher or lower.
-                        if ((int)iProcessStatus != -1) Query.ProcessStatus = iProcessStatus;
+                        if (iProcessStatus != -1) oExistingProcess.ProcessStatus = iProcessStatus;
                         if ((int)eErrorType != -1)
                         {
                             oError = new ErrorDetail();
@@ -422,10 +422,10 @@ namespace Wrench_Utilities
                         }
 
                         // An error entry is added only when eErrorType is not -1.
-                        if ((int)eErrorType != -1) Query.ErrorDetails.Add(oError);
+                        if ((int)eErrorType != -1) oExistingProcess.ErrorDetails.Add(oError);
                         if (oSubObject != null && oSubObject.Count > 0)
                         {
-                            Query.SubObjects.AddRange(oSubObject);
+                            oExistingProcess.SubObjects.AddRange(oSubObject);
                         }
                     }
                     else

@@ -593,7 +593,7 @@ namespace Wrench_Utilities
 		public void AddInputDataColumn(ref DataTable roDtTable, string sFieldName, CEnumerator.DBManager.DataTypes eDataType, bool bAllowNull = true, bool bIsAutoIncrement = false, string sDefaultValue = null, string sCaption = null, string sExpression = null, bool bUnique = false, bool bReadOnly = false, int iMaxLength = 0		                       )
 		{
              
-            DataColumn roDtTableColumns = null;
+            DataColumn oDtColumn = null;
             Type oColType;
 
             int iDefaultValue = 0;
@@ -605,25 +605,25 @@ namespace Wrench_Utilities
                 if (roDtTable != null && sFieldName.Trim().Length > 0)
 				{
 
-                    roDtTableColumns = new DataColumn();
+                    oDtColumn = new DataColumn();
                     // The type is resolved from the enum member's name. DataTypes.Int32 gives
                     // "System.Int32", so member names must match System type names.
                     oColType = System.Type.GetType("System." + eDataType.ToString());
-					roDtTableColumns.ColumnName = sFieldName;
-					roDtTableColumns.DataType = oColType;
-					roDtTableColumns.AllowDBNull = bAllowNull;
-					roDtTableColumns.AutoIncrement = bIsAutoIncrement;
+					oDtColumn.ColumnName = sFieldName;
+					oDtColumn.DataType = oColType;
+					oDtColumn.AllowDBNull = bAllowNull;
+					oDtColumn.AutoIncrement = bIsAutoIncrement;
 					// Auto-increment is allowed only for Int32 columns. It forces the column to
 					// start at 1 and step by 1. The column is also made non-null, read-only and
 					// unique, which overrides bAllowNull.
 					if (bIsAutoIncrement) {
 						if ((oColType) == typeof(int))
 						{
-							roDtTableColumns.AutoIncrementSeed = 1;
-							roDtTableColumns.AutoIncrementStep = 1;
-							roDtTableColumns.AllowDBNull = false;
-							roDtTableColumns.ReadOnly = true;
-							roDtTableColumns.Unique = true;
+							oDtColumn.AutoIncrementSeed = 1;
+							oDtColumn.AutoIncrementStep = 1;
+							oDtColumn.AllowDBNull = false;
+							oDtColumn.ReadOnly = true;
+							oDtColumn.Unique = true;
 						} else {
 						    throw new Wrench_Shared.NucleusException(Wrench_MessageBank.CMsgManager.GetMessage(CEnumerator.Modules.TOOLS, 21));
 						}
@@ -643,47 +643,47 @@ namespace Wrench_Utilities
 						{
 							case CEnumerator.DBManager.DataTypes.Int32:
 								if (int.TryParse(sDefaultValue, out iDefaultValue))
-									roDtTableColumns.DefaultValue = iDefaultValue;
+									oDtColumn.DefaultValue = iDefaultValue;
 								break;
 							case CEnumerator.DBManager.DataTypes.String:
-								roDtTableColumns.DefaultValue = sDefaultValue;
+								oDtColumn.DefaultValue = sDefaultValue;
 								break;
 							case CEnumerator.DBManager.DataTypes.Double:
 								if (double.TryParse(sDefaultValue, out dDefaultValue))
-									roDtTableColumns.DefaultValue = dDefaultValue;
+									oDtColumn.DefaultValue = dDefaultValue;
 								break;
 							case CEnumerator.DBManager.DataTypes.DateTime:
 								if (DateTime.TryParse(sDefaultValue, out dtDefaultValue))
-									roDtTableColumns.DefaultValue = dtDefaultValue;
+									oDtColumn.DefaultValue = dtDefaultValue;
 								break;
 							case CEnumerator.DBManager.DataTypes.Boolean:
 								if (bool.TryParse(sDefaultValue, out bDefaultValue))
-									roDtTableColumns.DefaultValue = bDefaultValue;
+									oDtColumn.DefaultValue = bDefaultValue;
 								break;
 						}
 					}
 
 					if (sCaption != null && sCaption.Trim().Length > 0)
-						roDtTableColumns.Caption = sCaption;
+						oDtColumn.Caption = sCaption;
 
 					// An expression makes the column computed. It can throw when it references
 					// missing columns or when its result cannot be converted to the column type.
 					if (sExpression != null && sExpression.Trim().Length > 0)
-						roDtTableColumns.Expression = sExpression;
+						oDtColumn.Expression = sExpression;
 
 					if (bUnique)
-						roDtTableColumns.Unique = true;
+						oDtColumn.Unique = true;
 
 					if (bReadOnly)
-						roDtTableColumns.ReadOnly = true;
+						oDtColumn.ReadOnly = true;
 
 					if (iMaxLength > 0)
-						roDtTableColumns.MaxLength = iMaxLength;
+						oDtColumn.MaxLength = iMaxLength;
 
 
 
 					// Adding a column whose name already exists in the table throws.
-					roDtTable.Columns.Add(roDtTableColumns);
+					roDtTable.Columns.Add(oDtColumn);
 					// AcceptChanges commits all pending row changes in the table, not just the new
 					// column. Rows added or edited before this call lose their Added or Modified
 					// state.
@@ -698,7 +698,7 @@ namespace Wrench_Utilities
 			}
 			finally
 			{
-				 roDtTableColumns = null;
+				 oDtColumn = null;
 								}
 		}
 
