@@ -150,9 +150,9 @@ namespace Wrench_Utilities
             {
                 oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 oDBManager = new CDBManager(ref moBaton);
-                // -1 from GetFieldValue means no value was found for NATIVE_SERVER_ID. That case
+                // Failed from GetFieldValue means no value was found for NATIVE_SERVER_ID. That case
                 // throws rather than returning the default of 0.
-                if ((int)oDBManager.GetFieldValue<int>("SYS_CONFIG", "NATIVE_SERVER_ID", ref iNativeServerID) == -1)
+                if (oDBManager.GetFieldValue<int>("SYS_CONFIG", "NATIVE_SERVER_ID", ref iNativeServerID) == (int)CEnumerator.ReturnCode.Failed)
                 {
                     throw new NucleusException(CMsgManager.GetMessage(CEnumerator.Modules.WRENCH_UTILITIES, 242/*Missing native server id*/, null, 1));
 
@@ -575,10 +575,10 @@ namespace Wrench_Utilities
 
 
         /// <summary>
-        /// Pads sString at the end with cVal until it reaches iIength characters. A string that is
+        /// Pads sString at the end with cVal until it reaches iLength characters. A string that is
         /// already as long or longer is left as it is and never cut.
         /// </summary>
-        private void AppendChar(ref string sString, char cVal, int iIength)
+        private void AppendChar(ref string sString, char cVal, int iLength)
         {
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
 
@@ -586,7 +586,7 @@ namespace Wrench_Utilities
             {
                 oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 int iLengthOfString = sString.Length;
-                if (iLengthOfString < iIength)
+                if (iLengthOfString < iLength)
                 {
                     // A char converted to a string always has length 1, so this replacement never
                     // happens.
@@ -594,7 +594,7 @@ namespace Wrench_Utilities
                     {
                         cVal = ' ';
                     }
-                    for (int i = 1; i <= (iIength - iLengthOfString); i++)
+                    for (int i = 1; i <= (iLength - iLengthOfString); i++)
                     {
                         sString = sString + cVal;
                     }
@@ -618,29 +618,29 @@ namespace Wrench_Utilities
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
             List<string> oMessageParams = null;
             List<string> lstMacIds = new List<string>();
-            string sMacIds = string.Empty;
-            ManagementClass oMac = null;
+            string sMacId = string.Empty;
+            ManagementClass oAdapterClass = null;
 
             try
             {
                 oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
-                oMac = new ManagementClass("Win32_NetworkAdapterConfiguration");
+                oAdapterClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 //Win32_NetworkAdapterConfiguration namespace represnts network adapters configured on the machine (like ethernet adapter, IP-enabled network adaptes, dial-up adapters)
-                using ManagementObjectCollection moc = oMac.GetInstances();
-                foreach (ManagementObject mo in moc)
+                using ManagementObjectCollection oAdapters = oAdapterClass.GetInstances();
+                foreach (ManagementObject oAdapter in oAdapters)
                 {
                     try
                     {
-                        sMacIds = mo["MacAddress"].ToString();
+                        sMacId = oAdapter["MacAddress"].ToString();
                     }
                     catch
                     {
-                        sMacIds = "";
+                        sMacId = "";
                     }
-                    if (sMacIds.Length > 0)
-                        lstMacIds.Add(sMacIds);
-                    mo.Dispose();
+                    if (sMacId.Length > 0)
+                        lstMacIds.Add(sMacId);
+                    oAdapter.Dispose();
                 }
                 
             }
@@ -655,9 +655,9 @@ namespace Wrench_Utilities
                 oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
                 oMessageParams = null;
-                sMacIds = string.Empty;
-                oMac?.Dispose();
-                oMac = null;
+                sMacId = string.Empty;
+                oAdapterClass?.Dispose();
+                oAdapterClass = null;
             }
             return lstMacIds;
         }          
@@ -677,9 +677,9 @@ namespace Wrench_Utilities
             {
                 sHost = Environment.MachineName;
                 IPHostEntry host = Dns.GetHostEntry(sHost);
-                IPAddress[] localIP = host.AddressList;
+                IPAddress[] oAddresses = host.AddressList;
                 // An IPv4 address is preferred; a machine with none gives its first address.
-                sIP = (localIP.FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork) ?? localIP[0]).ToString();
+                sIP = (oAddresses.FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork) ?? oAddresses[0]).ToString();
             }
             catch (Exception ex)
             {
@@ -713,7 +713,7 @@ namespace Wrench_Utilities
             // Message ids from 1 to 500 are probed in each module, so messages with higher ids are
             // never listed.
             int MaxCount = 500;
-            CMessage oMsgs = null;
+            CMessage oMsg = null;
             string sMessage = string.Empty;
             CTools oTools = new CTools(ref moBaton);
             DataRow oDRow = null;
@@ -759,10 +759,10 @@ namespace Wrench_Utilities
                 {
                     for (int MessageID = 1; MessageID <= MaxCount; MessageID++)
                     {
-                        oMsgs = CMsgManager.GetMessage((CEnumerator.Modules)Module, MessageID, null, 0);
+                        oMsg = CMsgManager.GetMessage((CEnumerator.Modules)Module, MessageID, null, 0);
                         // Undefined, empty and "Reserved" entries are skipped, so only real
                         // messages become rows.
-                        if (oMsgs.Contains("Message not defined!") || oMsgs.Length == 0 || (string)oMsgs == "Reserved" || (string)oMsgs == "Reserved.")
+                        if (oMsg.Contains("Message not defined!") || oMsg.Length == 0 || (string)oMsg == "Reserved" || (string)oMsg == "Reserved.")
                         {
                             continue;
                         }
@@ -772,8 +772,8 @@ namespace Wrench_Utilities
                             oDRow["MODULE_ID"] = Module;
                             oDRow["MSG_ID"] = MessageID;
                             oDRow["MODULE"] = ((CEnumerator.Modules)Module).ToString();
-                            oDRow["ORIGINAL_MSG"] = oMsgs;
-                            oDRow["ERROR_CODE"] = (int)oMsgs;
+                            oDRow["ORIGINAL_MSG"] = oMsg;
+                            oDRow["ERROR_CODE"] = (int)oMsg;
                             oDsMessages.Tables["MESSAGES"].Rows.Add(oDRow);
                         }
                     }

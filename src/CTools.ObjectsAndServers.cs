@@ -40,8 +40,8 @@ namespace Wrench_Utilities
             DataSet oDS = null;
             CDBManager oCDBManager = new CDBManager(ref moBaton);
 
+            List<string> lstParams = null;
             List<string> lstSql = null;
-            List<string> lstTables = null;
             DataSet dsResult = null;
             try
             {
@@ -81,15 +81,15 @@ namespace Wrench_Utilities
                         break;
                     case CEnumerator.Objects.Project:
                         //PM Project
+                        lstParams = new List<string>();
                         lstSql = new List<string>();
-                        lstTables = new List<string>();
-                        lstSql.Add(iObjectId.ToString());
-                        lstTables.Add(CSQLManager.FilterFields(CSQLManager.GetSQL(CEnumerator.Modules.Module_PM, (int)CEnumerator.WrenchActions.PM_PROJECT_GET, lstSql), "WBS_REF_NO"));
+                        lstParams.Add(iObjectId.ToString());
+                        lstSql.Add(CSQLManager.FilterFields(CSQLManager.GetSQL(CEnumerator.Modules.Module_PM, (int)CEnumerator.WrenchActions.PM_PROJECT_GET, lstParams), "WBS_REF_NO"));
                         dsResult = new DataSet();
                         // A new manager is created here, so the project query runs on its own
                         // instance rather than on the one set up for the single-field lookups.
                         oCDBManager = new CDBManager(ref moBaton);
-                        dsResult = oCDBManager.GetData(lstTables, false);
+                        dsResult = oCDBManager.GetData(lstSql, false);
                         if ((dsResult != null) && (dsResult.Tables.Count > 0) && (dsResult.Tables[0].Rows.Count > 0))
                         {
                             s = dsResult.Tables[0].Rows[0]["WBS_REF_NO"].ToString();
@@ -341,11 +341,11 @@ namespace Wrench_Utilities
                 // gives "XML File"). The second breaks before any capital that comes after a
                 // character that is not a capital. The third breaks between a letter and a
                 // non-letter, so "Item2" gives "Item 2".
-                Regex r = new Regex(@"
+                Regex oRegex = new Regex(@"
                 (?<=[A-Z])(?=[A-Z][a-z]) |
                  (?<=[^A-Z])(?=[A-Z]) |
                  (?<=[A-Za-z])(?=[^A-Za-z])", RegexOptions.IgnorePatternWhitespace);
-                sOutput = r.Replace(sCamelCase, " ");
+                sOutput = oRegex.Replace(sCamelCase, " ");
             }
 
             return sOutput;
@@ -595,7 +595,7 @@ namespace Wrench_Utilities
             DataRow[] drServer = null;
             DataRow[] drParent = null;
             List<string> lstSql = null;
-            List<string> Params = null;
+            List<string> lstParams = null;
             int iParentServer = -1;
             List<int> lstPath = null;
             List<int> lstTargetPath = null;
@@ -611,21 +611,21 @@ namespace Wrench_Utilities
 
                 }
                 lstSql = new List<string>();
-                Params = new List<string>();
+                lstParams = new List<string>();
 
-                Params.Add(iSourceServerID.ToString());
+                lstParams.Add(iSourceServerID.ToString());
 
                 // The first query fetches the source server and the second fetches the target, so
                 // table 0 holds the source side and table 1 holds the target side; the walks below
                 // depend on this order.
                 lstSql.Add(CSQLManager.GetSQL(
                                         CEnumerator.Modules.Module_AdminModule,
-                                        (int)CEnumerator.AdminModule.CLIENT, Params));
-                Params = new List<string>();
-                Params.Add(iTargerServerID.ToString());
+                                        (int)CEnumerator.AdminModule.CLIENT, lstParams));
+                lstParams = new List<string>();
+                lstParams.Add(iTargerServerID.ToString());
                 lstSql.Add(CSQLManager.GetSQL(
                                         CEnumerator.Modules.Module_AdminModule,
-                                        (int)CEnumerator.AdminModule.CLIENT, Params));
+                                        (int)CEnumerator.AdminModule.CLIENT, lstParams));
 
                 oCDBManager = new CDBManager(ref moBaton);
                 oDS = oCDBManager.GetData(lstSql, false);
@@ -644,30 +644,30 @@ namespace Wrench_Utilities
                 while (iParentServer != 0)
                 {
 
-                    lstPath.Add(Convert.ToInt32(iParentServer));
+                    lstPath.Add(iParentServer);
                     // Walks up the source server's parent chain, recording each hop, until it
                     // reaches a server that appears in the target result set (table 1). A
                     // PARENT_SERVER_ID of 0 or a value that does not parse ends the walk, since
                     // TryParse then leaves iParentServer at 0.
-                    drServer = oDS.Tables[1].Select("SERVER_ID=" + Convert.ToInt32(iParentServer));
+                    drServer = oDS.Tables[1].Select("SERVER_ID=" + iParentServer);
                     if (drServer.Length > 0)
                     {
                         break;
                     }
-                    drParent = oDS.Tables[0].Select("SERVER_ID=" + Convert.ToInt32(iParentServer));
+                    drParent = oDS.Tables[0].Select("SERVER_ID=" + iParentServer);
                     // Assumes every server reached on the chain has a row in table 0; if one has
                     // none, drParent is empty and indexing it throws.
                     Int32.TryParse(drParent[0]["PARENT_SERVER_ID"].ToString(), out iParentServer);
                 }
                 //GETTING TARGET SERVER ID ALONG WITH ITS PARENT SERVERS
                 iParentServer = iTargerServerID;
-                while (Convert.ToInt32(iParentServer) != 0)
+                while (iParentServer != 0)
                 {
 
                     // The target walk stops at the first server already present in the source
                     // result set (table 0), so the server where the two chains meet is recorded
                     // only once, in the source half.
-                    drServer = oDS.Tables[0].Select("SERVER_ID=" + Convert.ToInt32(iParentServer));
+                    drServer = oDS.Tables[0].Select("SERVER_ID=" + iParentServer);
                     if (drServer.Length > 0)
                     {
                         break;
@@ -676,9 +676,9 @@ namespace Wrench_Utilities
                     {
                         lstTargetPath = new List<int>();
                     }
-                    lstTargetPath.Add(Convert.ToInt32(iParentServer));
+                    lstTargetPath.Add(iParentServer);
 
-                    drServer = oDS.Tables[1].Select("SERVER_ID=" + Convert.ToInt32(iParentServer));
+                    drServer = oDS.Tables[1].Select("SERVER_ID=" + iParentServer);
                     // Indexes the first match without checking it; a server on the target chain
                     // that has no row in table 1 throws here.
                     Int32.TryParse(drServer[0]["PARENT_SERVER_ID"].ToString(), out iParentServer);
@@ -703,7 +703,7 @@ namespace Wrench_Utilities
                 drServer = null;
                 drParent = null;
                 lstSql = null;
-                Params = null;
+                lstParams = null;
                 lstTargetPath = null;
             }
             return lstPath;
@@ -721,7 +721,7 @@ namespace Wrench_Utilities
                 // Single quotes are doubled, as SQL string literals require, and the result is
                 // trimmed; the caller still has to add the surrounding quotes. A null input
                 // throws.
-                return vsInput.Replace("'", "''").Trim().ToString();
+                return vsInput.Replace("'", "''").Trim();
             }
             finally
             {
@@ -844,7 +844,7 @@ namespace Wrench_Utilities
                 for (int iLoop = 0; iLoop < Vsinput.Length; iLoop++)
                 {
                     t = Vsinput[iLoop];
-                    switch (Convert.ToChar(t))
+                    switch (t)
                     {
                         case '!':
                             os.Append("[" + t + "]");
