@@ -188,7 +188,7 @@ namespace Wrench_Utilities
                         sFieldCaption = oDtPropertyStructure.Rows[i]["FIELD_CAPTION"].ToString();
                         int.TryParse(oDtPropertyStructure.Rows[i]["COLUMN_LENGTH"].ToString(), out iColumnLength);
                         ///Differential white space for header displaying
-                        sHeaderRowsEnd += string.Format("<th style='color:#000;background-color:#C0E4FF;padding:5px 10px; border: 1px solid black;{0} {1}' ><span>{2}</span></th>", (sFieldCaption.Length < 20 ? "white-space:nowrap;" : "word-break: normal;").ToString(), sTextAlignment, sFieldCaption);
+                        sHeaderRowsEnd += string.Format("<th style='color:#000;background-color:#C0E4FF;padding:5px 10px; border: 1px solid black;{0} {1}' ><span>{2}</span></th>", (sFieldCaption.Length < 20 ? "white-space:nowrap;" : "word-break: normal;"), sTextAlignment, sFieldCaption);
                     }
                     templateMiddle = templateMiddle + sHeaderRowsEnd + templateEnd;
                 }
@@ -200,7 +200,7 @@ namespace Wrench_Utilities
                     for (int m = 0; m < oDtPropertyDtls.Rows.Count; m++)
                     {
                         strRowEnd = string.Empty;
-                        sFieldCaption = string.Empty;
+                        fieldValue = string.Empty;
                         templateBody = templateBody + "<tr>";
 
                         for (int j = 0; j < oDtPropertyStructure.Rows.Count; j++)
@@ -217,14 +217,14 @@ namespace Wrench_Utilities
                                     default: sTextAlignment = "text-align: center;"; sAlignment = "center"; break;
                                 }
 
-                                sFieldCaption = oDtPropertyDtls.Rows[m][oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].ToString();
-                                sFieldCaption = sFieldCaption.Replace("\n", "<br/>");
-                                string sTDStyle = string.Format("padding:5px 10px; border: 1px solid black;{0} {1};", sTextAlignment, " white-space:" + (sFieldCaption.Length > 15 ? "pre-wrap" : "nowrap"));
-                                if (oDtPropertyDtls.Columns[oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].DataType.ToString() == "System.DateTime" && !string.IsNullOrWhiteSpace(sFieldCaption))
+                                fieldValue = oDtPropertyDtls.Rows[m][oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].ToString();
+                                fieldValue = fieldValue.Replace("\n", "<br/>");
+                                string sTDStyle = string.Format("padding:5px 10px; border: 1px solid black;{0} {1};", sTextAlignment, " white-space:" + (fieldValue.Length > 15 ? "pre-wrap" : "nowrap"));
+                                if (oDtPropertyDtls.Columns[oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].DataType.ToString() == "System.DateTime" && !string.IsNullOrWhiteSpace(fieldValue))
                                 {
-                                    sFieldCaption = FormatDate(sFieldCaption, CEnumerator.Utilities.CustomDateFormat.ConvertTo_MMM_dd_yyyy);
+                                    fieldValue = FormatDate(fieldValue, CEnumerator.Utilities.CustomDateFormat.ConvertTo_MMM_dd_yyyy);
                                 }
-                                sResult = string.Format("<td style='{0}'><span>{1}</span></td>", sTDStyle, sFieldCaption);
+                                sResult = string.Format("<td style='{0}'><span>{1}</span></td>", sTDStyle, fieldValue);
 
                                 templateBody = templateBody + sResult;
                             }
@@ -292,7 +292,6 @@ namespace Wrench_Utilities
             int iColumnLength = 0;
             string sRowTitle = string.Empty;
             string sResult = string.Empty;
-            string columnName = string.Empty;
             string fieldValue = string.Empty;
             int iAlignment = -1;
             string sAlignment = string.Empty;
@@ -319,7 +318,7 @@ namespace Wrench_Utilities
                     string strRowEnd = string.Empty;
                     for (int m = 0; m < oDtPropertyDtls.Rows.Count; m++)
                     {
-                        columnName = string.Empty;
+                        fieldValue = string.Empty;
                         for (int j = 0; j < oDtPropertyStructure.Rows.Count; j++)
                         {
                             if (oDtPropertyDtls.Rows[m].Table.Columns.Contains(oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()))
@@ -334,16 +333,16 @@ namespace Wrench_Utilities
                                     default: sTextAlignment = "text-align: center;"; sAlignment = "center"; break;
                                 }
 
-                                columnName = oDtPropertyDtls.Rows[m][oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].ToString();
-                                columnName = columnName.Replace("\n", "<br/>");
-                                string sTDStyle = string.Format("padding:5px 10px;{0} {1};", sTextAlignment, " white-space:" + (columnName.Length > 15 ? "pre-wrap" : "nowrap"));
-                                if (oDtPropertyDtls.Columns[oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].DataType.ToString() == "System.DateTime" && !string.IsNullOrWhiteSpace(columnName))
+                                fieldValue = oDtPropertyDtls.Rows[m][oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].ToString();
+                                fieldValue = fieldValue.Replace("\n", "<br/>");
+                                string sTDStyle = string.Format("padding:5px 10px;{0} {1};", sTextAlignment, " white-space:" + (fieldValue.Length > 15 ? "pre-wrap" : "nowrap"));
+                                if (oDtPropertyDtls.Columns[oDtPropertyStructure.Rows[j]["FIELD_NAME"].ToString()].DataType.ToString() == "System.DateTime" && !string.IsNullOrWhiteSpace(fieldValue))
                                 {
-                                    columnName = FormatDate(columnName, CEnumerator.Utilities.CustomDateFormat.ConvertTo_MMM_dd_yyyy);
+                                    fieldValue = FormatDate(fieldValue, CEnumerator.Utilities.CustomDateFormat.ConvertTo_MMM_dd_yyyy);
                                 }
                                 RowText += string.Format("<tr><td style='{0}'><span>{1}</span></td>", sTDStyle, oDtPropertyStructure.Rows[j]["FIELD_CAPTION"].ToString());
                                 RowText += string.Format("<td style='{0}'><span>{1}</span></td>", sTDStyle, ":");
-                                RowText += string.Format("<td style='{0}'><span>{1}</span></td></tr>", sTDStyle, columnName);
+                                RowText += string.Format("<td style='{0}'><span>{1}</span></td></tr>", sTDStyle, fieldValue);
                             }
                         }
                     }

@@ -44,7 +44,7 @@ namespace Wrench_Utilities
             DateTime dtCmp = DateTime.Parse("01-01-0001 00:00:00");
             // Parsing is pinned to en-US so that the exact formats below are read the same way
             // whatever the server culture is.
-            CultureInfo Inv = CultureInfo.CreateSpecificCulture("en-US");
+            CultureInfo oEnUsCulture = CultureInfo.CreateSpecificCulture("en-US");
             // These list the two accepted stored shapes, date with time and date only. The checks
             // below spell the same formats out inline.
             string[] formatString = { "yyyy/MM/dd HH:mm:ss", "yyyy/MM/dd" };
@@ -66,7 +66,7 @@ namespace Wrench_Utilities
                 { 
                     // A value with a time part is shown with FormatDate's date-and-time layout; a
                     // date-only value is shown with the date-only layout.
-                    if ( DateTime.TryParseExact((Convert.ToString(sOldValue)), "yyyy/MM/dd HH:mm:ss", Inv, DateTimeStyles.None, out dtResult))
+                    if ( DateTime.TryParseExact(sOldValue, "yyyy/MM/dd HH:mm:ss", oEnUsCulture, DateTimeStyles.None, out dtResult))
                     {
                         if(!(dtResult.Equals(dtCmp)))
                             sOldValue = FormatDate(dtResult.ToString(), CEnumerator.Utilities.CustomDateFormat.DateWithTime);
@@ -74,7 +74,7 @@ namespace Wrench_Utilities
                             sOldValue = "";
 
                     }
-                    else if (DateTime.TryParseExact((Convert.ToString(sOldValue)), "yyyy/MM/dd", Inv, DateTimeStyles.None, out dtResult))
+                    else if (DateTime.TryParseExact(sOldValue, "yyyy/MM/dd", oEnUsCulture, DateTimeStyles.None, out dtResult))
                     {
                         if (!(dtResult.Equals(dtCmp)))
                             sOldValue = FormatDate(dtResult.ToString(), CEnumerator.Utilities.CustomDateFormat.DateOnly);
@@ -87,14 +87,14 @@ namespace Wrench_Utilities
                 // change are shown in the same layout.
                 if (sNewValue != "")
                 {
-                    if (DateTime.TryParseExact((Convert.ToString(sNewValue)), "yyyy/MM/dd HH:mm:ss", Inv, DateTimeStyles.None, out dtResult))
+                    if (DateTime.TryParseExact(sNewValue, "yyyy/MM/dd HH:mm:ss", oEnUsCulture, DateTimeStyles.None, out dtResult))
                     {
                         if (!(dtResult.Equals(dtCmp)))
                             sNewValue = FormatDate(dtResult.ToString(), CEnumerator.Utilities.CustomDateFormat.DateWithTime);
                         else
                             sNewValue = "";
                     }
-                    else if (DateTime.TryParseExact((Convert.ToString(sNewValue)), "yyyy/MM/dd", Inv, DateTimeStyles.None, out dtResult))
+                    else if (DateTime.TryParseExact(sNewValue, "yyyy/MM/dd", oEnUsCulture, DateTimeStyles.None, out dtResult))
                     {
                         if (!(dtResult.Equals(dtCmp)))
                             sNewValue = FormatDate(dtResult.ToString(), CEnumerator.Utilities.CustomDateFormat.DateOnly);

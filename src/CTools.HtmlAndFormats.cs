@@ -247,7 +247,7 @@ namespace Wrench_Utilities
                     }
                     // Tables are keyed by name. A second table with the same name makes Add throw,
                     // and the exception reaches the caller.
-                    DictionaryList.Add(Convert.ToString(oDsData.Tables[iTables].TableName), ListTable);
+                    DictionaryList.Add(oDsData.Tables[iTables].TableName, ListTable);
                 }
 
             }
@@ -266,7 +266,7 @@ namespace Wrench_Utilities
         /// </summary>
         /// <param name="iServerId">Id of the server</param>
         /// <param name="oCredentials">Network Credentials for destination server</param>
-        /// <returns>CEnumerated.ReturnCode</returns>
+        /// <returns>CEnumerator.ReturnCode</returns>
         public CEnumerator.ReturnCode GetServerCredentials(int iServerId, ref NetworkCredential oCredentials)
         {
 
@@ -359,7 +359,7 @@ namespace Wrench_Utilities
         public string GetCustomDateFormat(DateTime dtCustomDateFormat,
                     CEnumerator.Utilities.CustomDateFormat customDateFormat = CEnumerator.Utilities.CustomDateFormat.Normal)
         {
-            string sDateFormat = string.Empty;
+            string sFormattedDate = string.Empty;
             // The format string is read from APPLICATION_CONFIGURATION on each call. If the read
             // does not succeed, an empty string is returned.
             if (customDateFormat == CEnumerator.Utilities.CustomDateFormat.WithOutTime)
@@ -372,7 +372,7 @@ namespace Wrench_Utilities
                 {
                     // en-US is fixed, so month names and separators do not depend on the server
                     // culture.
-                    sDateFormat = dtCustomDateFormat.ToString(sDefaultFormat, CultureInfo.CreateSpecificCulture("en-US"));
+                    sFormattedDate = dtCustomDateFormat.ToString(sDefaultFormat, CultureInfo.CreateSpecificCulture("en-US"));
                 }
             }
 
@@ -384,17 +384,17 @@ namespace Wrench_Utilities
                 if (oDBManager.GetFieldValue<string>("APPLICATION_CONFIGURATION",
                     "CUSTOM_DATE_FORMAT_WITH_TIME", ref sDefaultFormat) == (int)CEnumerator.ReturnCode.Success)
                 {
-                    sDateFormat = dtCustomDateFormat.ToString(sDefaultFormat, CultureInfo.CreateSpecificCulture("en-US"));
+                    sFormattedDate = dtCustomDateFormat.ToString(sDefaultFormat, CultureInfo.CreateSpecificCulture("en-US"));
                 }
             }
             else
             {
                 // An empty format string gives the general pattern of en-US, e.g. "3/5/2024
                 // 2:07:00 PM".
-                sDateFormat = dtCustomDateFormat.ToString("", CultureInfo.CreateSpecificCulture("en-US"));
+                sFormattedDate = dtCustomDateFormat.ToString("", CultureInfo.CreateSpecificCulture("en-US"));
             }
 
-            return sDateFormat;
+            return sFormattedDate;
         }
 
         private void ReadFullStream(Stream voStream, ref MemoryStream roMSUnzipped)
@@ -435,15 +435,13 @@ namespace Wrench_Utilities
             {
                 oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
 
-                double oTestDouble;
-                bool isNum;
+                double dTestDouble;
 
                 // NumberStyles.Any with invariant rules accepts signs, thousands commas, a decimal
                 // point, exponents, parentheses and a currency symbol. So "(1,234.5)" and "1e3"
                 // both pass. A null input becomes an empty string and gives false.
-                isNum = Double.TryParse(Convert.ToString(Expression), System.Globalization.NumberStyles.Any,
-                   System.Globalization.NumberFormatInfo.InvariantInfo, out oTestDouble);
-                return isNum;
+                return Double.TryParse(Convert.ToString(Expression), System.Globalization.NumberStyles.Any,
+                   System.Globalization.NumberFormatInfo.InvariantInfo, out dTestDouble);
             }
             catch (Exception ex)
             {
@@ -503,8 +501,8 @@ namespace Wrench_Utilities
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
             CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.NoDataFound;
             List<string> lsParam = null;
-            DataRow[] vdrFieldNames = null;
-            DataRow[] vdrRowSet = null;
+            DataRow[] drChildIdRows = null;
+            DataRow[] drParentIdRows = null;
             string sNextChild = string.Empty;
             bool bCyclicRef = false;
             try
@@ -526,13 +524,13 @@ namespace Wrench_Utilities
                 // Doubling single quotes keeps an ID such as O'Brien from ending the Select filter
                 // literal. Only rows not yet numbered are followed, so each row is walked at most
                 // once per pass.
-                vdrFieldNames = oDtInput.Select(sParentName + "='" + sChildID.Replace("'", "''") + "' AND LINK_SL_NO IS NULL");
+                drChildIdRows = oDtInput.Select(sParentName + "='" + sChildID.Replace("'", "''") + "' AND LINK_SL_NO IS NULL");
 
-                if (vdrFieldNames != null && vdrFieldNames.Length > 0)
+                if (drChildIdRows != null && drChildIdRows.Length > 0)
                 {
                     // Only the first matching row is followed. Other children of the same parent
                     // stay unnumbered and are picked up by a later pass of the caller's loop.
-                    sNextChild = vdrFieldNames[0][sChildName].ToString();
+                    sNextChild = drChildIdRows[0][sChildName].ToString();
                     eRetCode = CheckCyclicRefExists(sParentName, sChildName, sChildID, sNextChild, ref iSlNo, ref sParentList,
                         ref oDtInput, ref bCyclicRef);
 
@@ -547,13 +545,13 @@ namespace Wrench_Utilities
                 }
                 // The first row of sParentID not yet numbered gets the number, so a second child of
                 // the same parent does not number the first child's row again.
-                vdrRowSet = oDtInput.Select(sParentName + "='" + sParentID.Replace("'", "''") + "' AND LINK_SL_NO IS NULL");
+                drParentIdRows = oDtInput.Select(sParentName + "='" + sParentID.Replace("'", "''") + "' AND LINK_SL_NO IS NULL");
 
-                if (vdrRowSet != null && vdrRowSet.Length > 0)
+                if (drParentIdRows != null && drParentIdRows.Length > 0)
                 {
                     // The serial number marks the row as handled. iSlNo is passed by ref, so
                     // numbers keep rising across passes: 1, 2, 3 and so on.
-                    vdrRowSet[0]["LINK_SL_NO"] = iSlNo;
+                    drParentIdRows[0]["LINK_SL_NO"] = iSlNo;
                     iSlNo = iSlNo + 1;
                 }
                 return eRetCode;
@@ -597,7 +595,7 @@ namespace Wrench_Utilities
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
             CEnumerator.ReturnCode eRetCode = CEnumerator.ReturnCode.NoDataFound;
             List<string> lsParam = null;
-            DataRow[] vdrFieldNames = null;
+            DataRow[] drUnnumberedRows = null;
             string sParentID = string.Empty;
             string sChildID = string.Empty;
             int iSlNo = 1;
@@ -640,13 +638,13 @@ namespace Wrench_Utilities
                 // NoDataFound.
                 while (iLoopControl == 0)
                 {
-                    vdrFieldNames = oDtInput.Select("LINK_SL_NO IS NULL");
+                    drUnnumberedRows = oDtInput.Select("LINK_SL_NO IS NULL");
 
-                    if (vdrFieldNames != null && vdrFieldNames.Length > 0)
+                    if (drUnnumberedRows != null && drUnnumberedRows.Length > 0)
                     {
 
-                        sParentID = vdrFieldNames[0][sParentName].ToString();
-                        sChildID = vdrFieldNames[0][sChildName].ToString();
+                        sParentID = drUnnumberedRows[0][sParentName].ToString();
+                        sChildID = drUnnumberedRows[0][sChildName].ToString();
 
                         eRetCode = CheckCyclicRefExists(sParentName, sChildName, sParentID, sChildID, ref iSlNo,
                             ref sParentList, ref oDtInput, ref bCyclicRefExists);
@@ -844,7 +842,7 @@ namespace Wrench_Utilities
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
             string sDateFormat = string.Empty;
             CDBManager oDbMgr = new CDBManager(ref moBaton);
-            string sStrDate = string.Empty;
+            string sDateTimeFormat = string.Empty;
             string sFinalDate = string.Empty;
             DataSet odsSettings = null;
             try
@@ -877,8 +875,8 @@ namespace Wrench_Utilities
                     }
                     else if (customDateFormat == CEnumerator.Utilities.CustomDateFormat.WithTime)
                     {
-                        sStrDate = odsSettings.Tables[0].Rows[0]["CUSTOM_DATE_FORMAT_WITH_TIME"].ToString();
-                        sFinalDate = Convert.ToDateTime(sDateValue).ToString(sStrDate, CultureInfo.CreateSpecificCulture("en-US"));
+                        sDateTimeFormat = odsSettings.Tables[0].Rows[0]["CUSTOM_DATE_FORMAT_WITH_TIME"].ToString();
+                        sFinalDate = Convert.ToDateTime(sDateValue).ToString(sDateTimeFormat, CultureInfo.CreateSpecificCulture("en-US"));
                     }
                     else if (customDateFormat == CEnumerator.Utilities.CustomDateFormat.Normal)
                     {
