@@ -36,7 +36,7 @@ namespace Wrench_Utilities
                 // only nested-table properties adds no top-level row.
                 var columnPropPairs = typeof(T).GetProperties().Select(p => new { p, attr = p.GetCustomAttributes(typeof(DataSetColumnAttribute), true) })
                         .Where(c => c.attr.Length == 1 && c.attr != null)
-                        .Select(c => new { Object = c.p.GetValue(obj, null), RuntimeType = c.p.PropertyType, TableName = ((c.attr.First() as DataSetColumnAttribute).MappedColumnName) })
+                        .Select(c => new { Object = c.p.GetValue(obj, null), RuntimeType = c.p.PropertyType, ColumnName = ((c.attr.First() as DataSetColumnAttribute).MappedColumnName) })
                         .ToList();
 
                 if (columnPropPairs.Count > 0)
@@ -242,15 +242,12 @@ namespace Wrench_Utilities
             if (!dataSet.Tables.Contains(tableName))
                 throw new InvalidOperationException("DataSet does not contain table named " + tableName);
 
-            var dataTable = dataSet.Tables[tableName];
-
             (dataSet.Tables[tableName].Rows.Cast<DataRow>()).ToList().ForEach((r) => ProcessRow<T>(list, r, dataSet.Tables[tableName]));
             return list;
         }
 
         public List<T> GetObjectFromTable<T>(System.Data.DataTable dataTable)
         {
-            var type = typeof(T);
             var list = new List<T>();
 
             (dataTable.Rows.Cast<DataRow>()).ToList().ForEach((r) => ProcessRow<T>(list, r, dataTable));
@@ -262,7 +259,6 @@ namespace Wrench_Utilities
             // T needs a public parameterless constructor, so each row yields one new instance in
             // row order.
             var objectToFill = Activator.CreateInstance<T>();
-            var type = typeof(T);
             (sourceDataTable.Columns.Cast<DataColumn>()).ToList()
                 .ForEach((c) => ProcessColumn(objectToFill, row, c.ColumnName));
             list.Add(objectToFill);
