@@ -35,7 +35,6 @@ namespace Wrench_Utilities
         /// </summary>
         public void WrenchDiagnosis(Wrench_Shared.CEnumerator.DiagnosisTrigger eStartFinish)
         {
-            CConfigurator oConfigurator = null;
             String lsMethodName = null;
             System.Diagnostics.StackTrace oStackTrace = null;
             TimeSpan oTimeSpan;

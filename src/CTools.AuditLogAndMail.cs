@@ -254,7 +254,6 @@ namespace Wrench_Utilities
         public string GetLanguageSpecificField(string sFieldName)
         {
             CDiagnostics _Diagnostics = new CDiagnostics(ref moBaton);
-            CEnumerator.ReturnCode eReturn = CEnumerator.ReturnCode.Failed;
             string sReqField = sFieldName;
             List<string> lstMessage = null;
             string sLanguage = string.Empty;
@@ -275,7 +274,6 @@ namespace Wrench_Utilities
                 lstMessage = new List<string>();
                 lstMessage.Add(err.Message);
                 moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.Utilities, 1, lstMessage, 1));
-                eReturn = CEnumerator.ReturnCode.Failed;
             }
             finally
             {
@@ -289,7 +287,6 @@ namespace Wrench_Utilities
 
         public string CreateVerticalHTMLTableForConfiguredMail(DataTable oDtPropertyStructure, DataTable oDtPropertyDtls)
         {
-            int iColumnLength = 0;
             string sRowTitle = string.Empty;
             string sResult = string.Empty;
             string fieldValue = string.Empty;

@@ -181,7 +181,6 @@ namespace Wrench_Utilities
             CTools oTools = null;
             CDBManager oDBManager = null;
             DataSet oParameters = null;
-            List<string> oMessageParams = null;
             List<string> oParams = null;
             string sSetStatement = String.Empty;
             string sSQL = String.Empty;
@@ -242,7 +241,6 @@ namespace Wrench_Utilities
                 oTools = null;
                 oDBManager = null;
                 oParameters = null;
-                oMessageParams = null;
                 oParams = null;
                 sSetStatement = String.Empty;
                 sSQL = String.Empty;
@@ -262,7 +260,6 @@ namespace Wrench_Utilities
             CTools oTools = null;
             CDBManager oDBManager = null;
             DataSet oParameters = null;
-            List<string> oMessageParams = null;
             List<string> oParams = null;
             string sSetStatement = String.Empty;
             string sSQL = String.Empty;
@@ -310,7 +307,6 @@ namespace Wrench_Utilities
                 oTools = null;
                 oDBManager = null;
                 oParameters = null;
-                oMessageParams = null;
                 oParams = null;
                 sSetStatement = String.Empty;
                 sSQL = String.Empty;

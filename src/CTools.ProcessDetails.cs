@@ -178,7 +178,7 @@ namespace Wrench_Utilities
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
@@ -197,7 +197,7 @@ namespace Wrench_Utilities
                     foreach (var oT in oType) if (oT != null) oCollection.Add(oT);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
