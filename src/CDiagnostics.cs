@@ -232,7 +232,6 @@ namespace Wrench_Utilities
 
             System.Data.DataSet oDataSet = null;
 
-            String sWelcomeMessage = String.Empty;
             Boolean bActiveDiag = false;
 
             try

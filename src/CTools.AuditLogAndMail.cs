@@ -16,7 +16,6 @@ namespace Wrench_Utilities
         public void FileWriteMechanism(string sFailureFrom, List<CMessageDetail> liMessageDetail, StringBuilder sbMessage)
         {
             CDiagnostics _Diagnostics = new CDiagnostics(ref moBaton);
-            Dictionary<int, int> dList = new Dictionary<int, int>();
             StringBuilder sbDetailMessage = new StringBuilder();
             List<CMessageDetail> _CMessageDetail = new List<CMessageDetail>();
             try
@@ -58,7 +57,6 @@ namespace Wrench_Utilities
             {
                 _Diagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 _Diagnostics = null;
-                dList = null;
                 _CMessageDetail = null;
                 sbDetailMessage = null;
 
@@ -93,7 +91,6 @@ namespace Wrench_Utilities
             bool bValidInput = false;
             bool bValidOld = false;
             string sFormat = string.Empty;
-            DataSet odSet = new DataSet();
 
             try
             {
@@ -153,9 +150,7 @@ namespace Wrench_Utilities
         {
             int iColumnLength = 0;
             string sFieldCaption = string.Empty;
-            string sRowTitle = string.Empty;
             string sResult = string.Empty;
-            string columnName = string.Empty;
             string fieldValue = string.Empty;
             int iAlignment = -1;
             string sAlignment = string.Empty;
@@ -196,10 +191,8 @@ namespace Wrench_Utilities
                 string templateBody = string.Empty;
                 if (oDtPropertyDtls != null && oDtPropertyDtls.Rows.Count > 0)
                 {
-                    string strRowEnd = string.Empty;
                     for (int m = 0; m < oDtPropertyDtls.Rows.Count; m++)
                     {
-                        strRowEnd = string.Empty;
                         fieldValue = string.Empty;
                         templateBody = templateBody + "<tr>";
 
@@ -287,7 +280,6 @@ namespace Wrench_Utilities
 
         public string CreateVerticalHTMLTableForConfiguredMail(DataTable oDtPropertyStructure, DataTable oDtPropertyDtls)
         {
-            string sRowTitle = string.Empty;
             string sResult = string.Empty;
             string fieldValue = string.Empty;
             int iAlignment = -1;
@@ -312,7 +304,6 @@ namespace Wrench_Utilities
                 if (oDtPropertyDtls != null && oDtPropertyDtls.Rows.Count > 0)
                 {
                     string RowText = string.Empty;
-                    string strRowEnd = string.Empty;
                     for (int m = 0; m < oDtPropertyDtls.Rows.Count; m++)
                     {
                         fieldValue = string.Empty;

@@ -45,9 +45,6 @@ namespace Wrench_Utilities
             // Parsing is pinned to en-US so that the exact formats below are read the same way
             // whatever the server culture is.
             CultureInfo oEnUsCulture = CultureInfo.CreateSpecificCulture("en-US");
-            // These list the two accepted stored shapes, date with time and date only. The checks
-            // below spell the same formats out inline.
-            string[] formatString = { "yyyy/MM/dd HH:mm:ss", "yyyy/MM/dd" };
 
             try
                 {

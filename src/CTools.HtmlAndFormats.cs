@@ -98,7 +98,7 @@ namespace Wrench_Utilities
         public string CreateHTMLTableVertical(DataTable oDtDetails, string sSeperator = ":")
         {
             CDiagnostics oDiagnosis = new CDiagnostics(ref moBaton);
-            string sHTMLTable = string.Empty; string sContent = string.Empty; ;
+            string sHTMLTable = string.Empty;
 
             try
             {
@@ -139,7 +139,7 @@ namespace Wrench_Utilities
         public string CreateHTMLTableVertical(Dictionary<string, string> oDiDetails, string sSeperator = ":")
         {
             CDiagnostics oDiagnosis = new CDiagnostics(ref moBaton);
-            string sHTMLTable = string.Empty; string sContent = string.Empty; ;
+            string sHTMLTable = string.Empty;
             try
             {
                 oDiagnosis.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
@@ -278,7 +278,6 @@ namespace Wrench_Utilities
             List<string> lsParam = null;
             DataSet odsServers = new DataSet();
             string sServUsName = string.Empty;
-            string sServPwd = string.Empty;
             string sDecrypPwd = string.Empty;
             string sDomain = string.Empty;
             try
@@ -904,7 +903,6 @@ namespace Wrench_Utilities
         public void FileWriteMechanism(string sFolderName, string sFileName, string sFailureFrom, List<CMessageDetail> liMessageDetail)
         {
             CDiagnostics oDiagn = new CDiagnostics(ref moBaton);
-            Dictionary<int, int> diProcessIds = new Dictionary<int, int>();
             StringBuilder ostrMessage = new StringBuilder();
             List<CMessageDetail> liMessages = new List<CMessageDetail>();
             try
@@ -949,7 +947,6 @@ namespace Wrench_Utilities
             {
                 oDiagn.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagn = null;
-                diProcessIds = null;
                 liMessages = null;
                 ostrMessage = null;
             }

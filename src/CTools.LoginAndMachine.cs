@@ -710,8 +710,6 @@ namespace Wrench_Utilities
             // never listed.
             int MaxCount = 500;
             CMessage oMsg = null;
-            string sMessage = string.Empty;
-            CTools oTools = new CTools(ref moBaton);
             DataRow oDRow = null;
             try
             {
@@ -785,7 +783,6 @@ namespace Wrench_Utilities
             {
                 oDiagnostics.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Finish);
                 oDiagnostics = null;
-                oTools = null;
             }
             return eReturnCode;
         }

@@ -39,9 +39,6 @@ namespace Wrench_Utilities
             CDiagnostics loDiag = new CDiagnostics(ref moBaton);
 
             // Declare Local Variables           
-            string lsGetData = string.Empty;
-            string lsFileName = string.Empty;
-            string lsBranch = string.Empty;
             DataSet loDataSet = null;
             int liIndex = 0;
             int liJIndex = 0;
@@ -53,9 +50,7 @@ namespace Wrench_Utilities
             object loReturnValue = null;
             CDBManager oDBManager = null;
             string lsSQLStatement = string.Empty;
-            CTools oTools = null;
             string lsWEI_PATH = string.Empty;
-            string[] lsDateDetails = new string[4];
             List<String> loErrorMsgParams = null;
             int iWEI_CONFIG_ID = -1;
             CEnumerator.ReturnCode returnValue = CEnumerator.ReturnCode.Failed;
@@ -69,7 +64,6 @@ namespace Wrench_Utilities
             {
                 loDiag.WrenchDiagnosis(CEnumerator.DiagnosisTrigger.Start);
                 oDBManager = new CDBManager(ref moBaton);
-                oTools = new CTools(ref moBaton);
                 if (oManageWEI == null)
                 {
                     moBaton.Messages.Add(CMsgManager.GetMessage(CEnumerator.Modules.ModWrenchUtilities, CErrors.CONST_UTILITIES_NULLINSTANCE));
@@ -209,7 +203,6 @@ namespace Wrench_Utilities
                 loDiag = null;
                 loErrorMsgParams = null;
                 oDBManager = null;                
-                lsDateDetails = null;
                 parameters = null;
                 loMsgParams = null;
 
