@@ -133,7 +133,7 @@ namespace Wrench_Utilities
                 }
 
                 ///If any one of the value is null if returned as flase
-                if (!(bValidInput == bValidOld))
+                if (bValidInput != bValidOld)
                     bRet = false;
             }
 

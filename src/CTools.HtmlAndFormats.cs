@@ -25,9 +25,6 @@ namespace Wrench_Utilities
     /// </summary>
     public partial class CTools
     {
-        #region Variable Decelaration
-        //variable to hold CBaton
-        #endregion
         #region Public Methods
         /// <summary>
         ///  * Purpose : This method is to generate  HTML table

@@ -207,7 +207,7 @@ namespace Wrench_Utilities
                 loMsgParams = null;
 
                 //When forwarding on failure is allowed, an unsuccessful run lets the flow continue.
-                if (iCAN_FORWARD_ON_FAILURE == 1 && !(returnValue == CEnumerator.ReturnCode.Success))
+                if (iCAN_FORWARD_ON_FAILURE == 1 && returnValue != CEnumerator.ReturnCode.Success)
                 {
                     returnValue = CEnumerator.ReturnCode.LoopbackSuccess;
                 }

@@ -314,7 +314,7 @@ namespace Wrench_Utilities
                 // populate object's property's name with datarow in that column ... ColumnName property obtained from source DataTable
                 // columnName is from datarow
                 // work around for Attribute class primitive types reassigned from column string to object/class
-                if (row[columnName] != null && !(row[columnName] == DBNull.Value))
+                if (row[columnName] != null && row[columnName] != DBNull.Value)
                 {   
                     object attributeValue = null;
                     try
