@@ -294,7 +294,7 @@ namespace Wrench_Utilities
 
                 // A null result, or an empty first table, raises the credentials message. A
                 // dataset with no tables at all fails on Tables[0] below instead. Both cases end
-                // in the catch, which returns Failure.
+                // in the catch, which returns Failed.
                 if (odsServers == null || (odsServers != null && odsServers.Tables.Count > 0 && odsServers.Tables[0].Rows.Count == 0))
                 {
                     throw new NucleusException(CMsgManager.GetMessage(CEnumerator.Modules.Nucleus_Utilities, (int)CEnumerator.Messages.GetServerCredentialsException));
@@ -333,7 +333,7 @@ namespace Wrench_Utilities
             catch (Exception ex)
             {
                 // Exceptions are reported only through the baton messages. The method then returns
-                // Failure without rethrowing.
+                // Failed without rethrowing.
                 moBaton.Messages.Add(ex.Message);
 
             }
@@ -555,7 +555,7 @@ namespace Wrench_Utilities
             catch (Exception ex)
             {
 
-                // Failure is returned and the exception text is added to the baton messages.
+                // Failed is returned and the exception text is added to the baton messages.
                 // Callers must check the return code, because the cycle flag stays unchanged.
                 eRetCode = CEnumerator.ReturnCode.Failed;
                 lsParam = new List<string>();
@@ -646,7 +646,7 @@ namespace Wrench_Utilities
                             ref sParentList, ref oDtInput, ref bCyclicRefExists);
 
                         // A chain that ends cleanly returns NoDataFound, so the loop goes on.
-                        // Success from a found cycle, or Failure, ends the loop at once.
+                        // Success from a found cycle, or Failed, ends the loop at once.
                         if (eRetCode != CEnumerator.ReturnCode.NoDataFound)
                             break;
 

@@ -216,7 +216,7 @@ namespace Wrench_Utilities
                 sSQL = CSQLManager.GetSQL(CEnumerator.Modules.CORE, 1001, oParams);
 
                 oDBManager = new CDBManager(ref moBaton);
-                // An empty SQL text from message 1001 counts as Failure with no message added,
+                // An empty SQL text from message 1001 counts as Failed with no message added,
                 // because only a non-empty statement is run.
                 if (sSQL.Length > 0)
                 {
@@ -379,7 +379,7 @@ namespace Wrench_Utilities
         /// Builds a fixed-width, tab-separated table into sAppendMessage. Each row of oDtProperties
         /// gives a column: FIELD_CAPTION is the header and the column name in oDtInformation, and
         /// COLUMN_LENGTH is its width. When oDtInformation is null or empty, a single row of
-        /// "&lt;&lt;caption&gt;&gt;" placeholders is written instead. Returns Failure and adds a
+        /// "&lt;&lt;caption&gt;&gt;" placeholders is written instead. Returns Failed and adds a
         /// message when oDtProperties is null or empty, or when any exception is raised.
         /// sAppendMessage is left untouched when no header or values are produced.
         /// </summary>
@@ -702,7 +702,7 @@ namespace Wrench_Utilities
         public CEnumerator.ReturnCode GetMessages(int iModuleId, ref DataSet oDsMessages)
         {
             CDiagnostics oDiagnostics = new CDiagnostics(ref moBaton);
-            // The start value is Success; the catch sets Failure and adds the exception to the
+            // The start value is Success; the catch sets Failed and adds the exception to the
             // baton messages.
             CEnumerator.ReturnCode eReturnCode = CEnumerator.ReturnCode.Success;
             List<int> oIntModuleIds = null;
