@@ -228,11 +228,11 @@ namespace Wrench_Utilities
         public void ManageDiagnostics()
         {
             CDBManager oDBManager = new CDBManager(ref moBaton);
-            CTools oTools = new CTools(ref moBaton);
+            CTools moTools = new CTools(ref moBaton);
 
             System.Data.DataSet oDataSet = null;
 
-            Boolean bActiveDiag = false;
+            Boolean ifActiveDiag = false;
 
             try
             {
@@ -248,12 +248,12 @@ namespace Wrench_Utilities
                     // time from GetDate turns them on. A past date falls through to
                     // the reset branch, and an unparsable one throws instead, leaving the shared
                     // values unchanged.
-                    if (oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString().Length > 0 && Convert.ToDateTime(oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString()) > Convert.ToDateTime(oTools.GetDate(Wrench_Shared.CEnumerator.TimeAccuracy.DateTimeSeconds)))
+                    if (oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString().Length > 0 && Convert.ToDateTime(oDataSet.Tables[0].Rows[0]["DIAGNOSIS_EXPIRY_DATE"].ToString()) > Convert.ToDateTime(moTools.GetDate(Wrench_Shared.CEnumerator.TimeAccuracy.DateTimeSeconds)))
                     {
-                        bActiveDiag = true;
+                        ifActiveDiag = true;
                     }
 
-                    if (bActiveDiag)
+                    if (ifActiveDiag)
                     {
                         // A failed TryParse writes 0 into the shared value, which also turns that
                         // kind of timing off, because the timers only run when the flag equals 1.
